@@ -303,8 +303,14 @@ public static class Account
 				BinaryFormatter bf = new BinaryFormatter();
 				bf.Binder = new SaveDataBinder();
 				FileStream file = File.Open(Application.persistentDataPath + "/savegoat.ass", FileMode.Open);
-				storableData = (AccountStorableData)bf.Deserialize(file);
-				file.Close();
+				try
+				{
+					storableData = (AccountStorableData)bf.Deserialize(file);
+				}
+				finally
+				{
+					file.Close();
+				}
 			}
 			else
 			{

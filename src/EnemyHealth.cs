@@ -192,6 +192,12 @@ public class EnemyHealth : MonoBehaviour
         }
     }
 
+    void OnTriggerEnter(Collider other)
+    {
+        if (other.name.EndsWith("VomitTrigger"))
+            TakeVomit();
+    }
+
     public void TakeVomit()
     {
         // Cars ignore vomit.

@@ -71,7 +71,7 @@ public class MissionBringForRevenge : Mission
 	}
 	private void OnVomitDone(GameObject obj)
 	{
-		if (obj.name == "VomitTrigger")
+		if (obj.name.EndsWith("VomitTrigger"))
 		{
 			UnityEngine.Object.Destroy(enemyTrigger);
 			PrepareEnemy(true);
