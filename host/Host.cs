@@ -118,7 +118,7 @@ public static partial class Host
 	}
 
 	// An object by name or path: GameObject.Find for active ones, else a walk of the scene for inactive ones.
-	static GameObject Find(string name)
+	public static GameObject Find(string name)
 	{
 		GameObject go = GameObject.Find(name) ?? FindInactive(name);
 		if (go == null)

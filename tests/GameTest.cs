@@ -1,0 +1,82 @@
+// Shared set-up of the jobs' tests: known Account figures, a fresh level 0 from the host, the log captured.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class GameTest : IDisposable
+{
+	protected readonly StringWriter log = new StringWriter();
+	readonly TextWriter console = Console.Out;
+
+	[ModuleInitializer]
+	internal static void PlaceSave()
+	{
+		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory("goat-tests").FullName);
+	}
+
+	protected GameTest() : this(true)
+	{
+	}
+
+	protected GameTest(bool settingsSet)
+	{
+		Account.Coins = 0;
+		Account.PlayerIndex = 0;
+		Account.UnlockedUnits = new List<int> { 0 };
+		Account.JetTimeUpgradeStep = Account.QuadDamageTimeUpgradeStep = Account.VomitShotsUpgradeStep = 0;
+		Account.HPUpgradeStep = Account.DamageUpgradeUpgradeStep = 0;
+		Account.Language = I18n.Language.eng;
+		Account.GraphicQuality = SettingsController.GraphicQuality.medium;
+		Account.IsSettingsSet = settingsSet;
+		Account.IsShared = false;
+		Account.LastLoginDate = DateTime.Now;
+		Account.IsMusicEnabled = Account.IsSfxEnabled = Account.IsAdsEnabled = true;
+		Account.MissionStep = Account.DEFAULT_MISSION_STEP;
+		I18n.LoadText();
+		UnityEngine.Random.seed = 1;
+		Console.SetOut(log);
+		Host.Start();
+	}
+
+	public void Dispose()
+	{
+		Console.SetOut(console);
+	}
+
+	protected static void Run(params string[] commands)
+	{
+		foreach (string command in commands)
+			Host.Run(command);
+	}
+
+	protected static GameObject Find(string name)
+	{
+		return Host.Find(name);
+	}
+
+	protected static T Get<T>(string name) where T : Component
+	{
+		return Host.Find(name).GetComponent<T>();
+	}
+
+	protected static GameObject Player
+	{
+		get { return GameObject.FindGameObjectWithTag("Player"); }
+	}
+
+	protected static HateController Hate
+	{
+		get { return GameObject.FindGameObjectWithTag("GameController").GetComponent<HateController>(); }
+	}
+
+	// Resumes from the pause screen the game starts on.
+	protected static void Resume()
+	{
+		Run("send PauseScreen OnCloseButton");
+	}
+}
