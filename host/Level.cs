@@ -1,14 +1,14 @@
 // Level 0, built in code as Unity would load it from the scene file: the prefabs the scripts load by path, the town and the UI.
-using System;
 using System.Reflection;
 using UnityEngine;
 
 public static partial class Host
 {
-	static readonly Vector3[] playerSpawns = { new Vector3(120, -0.7f, 60), new Vector3(100, -0.7f, 40), new Vector3(140, -0.7f, 80), new Vector3(100, -0.7f, 80) };
+	static readonly Vector3[] playerSpawns = { new Vector3(120, -0.65f, 60), new Vector3(100, -0.65f, 40), new Vector3(140, -0.65f, 80), new Vector3(100, -0.65f, 80) };
+	// City blocks: x, z and height; the last is the roof mission 7 (MissionSuicide) puts its man on, at a height of 10.
 	static readonly Vector3[] blocks = {
 		new Vector3(135, 95, 4), new Vector3(165, 65, 5), new Vector3(145, 30, 3), new Vector3(105, 95, 6), new Vector3(85, 45, 4), new Vector3(115, 15, 5),
-		new Vector3(165, 105, 3), new Vector3(175, 35, 6), new Vector3(75, 75, 4), new Vector3(130, 125, 5), new Vector3(195, 65, 3) };
+		new Vector3(165, 105, 3), new Vector3(175, 35, 6), new Vector3(75, 75, 4), new Vector3(130, 125, 5), new Vector3(195, 65, 3), new Vector3(128.5f, 14.5f, 10.7f) };
 
 	static void Build()
 	{
@@ -33,8 +33,10 @@ public static partial class Host
 			string name = (i < 6 ? "NPC-Female-" : "NPC-Male-") + (i % 6 + 1);
 			civilians[i] = Asset(name, Person(name, false, 30, true));
 		}
-		GameObject mapCoin = Obj<CoinRotate>("Coin-Map", null, Vector3.zero, "Coin").gameObject;
-		Trigger(Obj("CoinMesh", mapCoin.transform, Vector3.zero, "Coin"), 0.7f);
+		// A map coin keeps its trigger on a child: picking it destroys only that, and the rest, with the spawn point's
+		// Unspawn, stays until the goat leaves, so the spawn point spawns a coin again.
+		GameObject mapCoin = Obj<CoinRotate>("Coin-Map", null, Vector3.zero).gameObject;
+		Trigger(Obj("CoinTrigger", mapCoin.transform, Vector3.zero, "Coin"), 0.7f);
 		Asset(null, mapCoin);
 		MissionPrefabs();
 
@@ -65,6 +67,7 @@ public static partial class Host
 		Obj<AudioSource>("JetAudioSource", null, Vector3.zero);
 
 		GameObject cam = Obj("Main Camera", null, new Vector3(120, 3.3f, 54), "MainCamera");
+		cam.transform.rotation = Quaternion.Euler(20, 0, 0);
 		cam.AddComponent<Camera>();
 		cam.AddComponent<CameraMovement>();
 		cam.AddComponent<CameraForMissions>();
@@ -74,10 +77,10 @@ public static partial class Host
 		BoxCollider ground = Obj<BoxCollider>("Ground", null, new Vector3(115, -1.2f, 65));
 		ground.size = new Vector3(310, 1, 210);
 		GameObject city = Obj("City", null, Vector3.zero);
-		for (int i = 0; i <= blocks.Length; i++)
+		for (int i = 0; i < blocks.Length; i++)
 		{
-			Vector3 b = i < blocks.Length ? blocks[i] : new Vector3(128.5f, 14.5f, 10.7f);
-			float w = i < blocks.Length ? 10 : 6;
+			Vector3 b = blocks[i];
+			float w = i < blocks.Length - 1 ? 10 : 6;
 			BoxCollider box = Obj<BoxCollider>("Block-" + (i + 1), city.transform, new Vector3(b.x, -0.7f, b.y));
 			box.center = new Vector3(0, b.z / 2, 0);
 			box.size = new Vector3(w, b.z, w);
@@ -263,7 +266,9 @@ public static partial class Host
 		Rigidbody body = go.AddComponent<Rigidbody>();
 		body.mass = 1;
 		body.freezeRotation = true;
-		Capsule(go, 0.5f);
+		// The capsule reaches 0.05 below the pivot, so the goat rests with its pivot above the ground: the ground ray
+		// (CharacterController) starts outside the ground, and the camera ray (CameraMovement) inside the goat's own capsule.
+		Capsule(go, 0.5f, 0.95f);
 		go.AddComponent<Animator>();
 		go.AddComponent<AudioSource>();
 		CharacterController controller = go.AddComponent<CharacterController>();
@@ -306,8 +311,8 @@ public static partial class Host
 		body.mass = 50;
 		body.drag = 5;
 		body.freezeRotation = true;
-		Capsule(go, 0.4f);
-		go.AddComponent<NavMeshAgent>();
+		Capsule(go, 0.4f, 1);
+		go.AddComponent<NavMeshAgent>().stoppingDistance = 0.8f;
 		DoneEnemyAI ai = go.AddComponent<DoneEnemyAI>();
 		ai.patrolSpeed = 2;
 		ai.chaseSpeed = 5;
@@ -441,10 +446,10 @@ public static partial class Host
 		return sphere;
 	}
 
-	static void Capsule(GameObject go, float radius)
+	static void Capsule(GameObject go, float radius, float centre)
 	{
 		CapsuleCollider capsule = go.AddComponent<CapsuleCollider>();
-		capsule.center = new Vector3(0, 1, 0);
+		capsule.center = new Vector3(0, centre, 0);
 		capsule.height = 2;
 		capsule.radius = radius;
 	}

@@ -109,6 +109,7 @@ namespace UnityEngine
 	public class NavMeshAgent : Behaviour
 	{
 		public float speed = 3.5f;
+		public float stoppingDistance;
 		Vector3 m_Destination, m_Velocity;
 		bool hasDestination;
 
@@ -127,7 +128,7 @@ namespace UnityEngine
 			if (!hasDestination) return;
 			Vector3 position = transform.position, to = m_Destination - position;
 			float distance = to.magnitude;
-			if (distance < 1e-4f) return;
+			if (distance < Mathf.Max(stoppingDistance, 1e-4f)) return;
 			Vector3 move = to / distance * Mathf.Min(speed * dt, distance);
 			transform.position = position + move;
 			m_Velocity = move / dt;

@@ -292,6 +292,8 @@ namespace UnityEngine
 
 		internal static void Message(GameObject g, string method, object value, bool hasValue, SendMessageOptions options, bool broadcast)
 		{
+			if (!g.activeInHierarchy)
+				return;
 			if (!Deliver(g, method, value, hasValue, broadcast) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + method + " has no receiver!");
 		}
