@@ -130,11 +130,14 @@ public static partial class Host
 		Obj<UITexture>("joystickBG", hud.joystick.transform, Vector3.zero);
 		Obj<UITexture>("joystickImage", hud.joystick.transform, Vector3.zero);
 		Obj<UITexture>("Blood", h, Vector3.zero, "Blood").alpha = 0;
-		Obj<UIProgressBar>("Hate-meter", h, new Vector3(0, 320, 0)).gameObject.AddComponent<TweenAlpha>().to = 0.3f;
+		TweenAlpha pulse = Obj<UIProgressBar>("Hate-meter", h, new Vector3(0, 320, 0)).gameObject.AddComponent<TweenAlpha>();
+		pulse.to = 0.3f;
+		pulse.style = UITweener.Style.PingPong;
 		Obj<UIProgressBar>("Jet-progress", h, new Vector3(-500, 320, 0));
 		Obj<UIProgressBar>("Vomit-progress", h, new Vector3(-500, 290, 0));
 		Obj<UIProgressBar>("Damage-progress", h, new Vector3(-500, 260, 0));
 		Obj<UILabel>("Coins", h, new Vector3(560, 320, 0));
+		Obj<UILabel>("coinsCaption", h, new Vector3(560, 290, 0)).gameObject.AddComponent<LabelI18n>().key = "ui.reward.coins";
 		UILabel wasted = Obj<UILabel>("WASTED", h, Vector3.zero);
 		wasted.enabled = false;
 		TweenScale scale = wasted.gameObject.AddComponent<TweenScale>();
@@ -264,7 +267,7 @@ public static partial class Host
 	{
 		GameObject go = Obj(name, null, Vector3.zero, "Player");
 		Rigidbody body = go.AddComponent<Rigidbody>();
-		body.mass = 1;
+		body.mass = 50;
 		body.freezeRotation = true;
 		// The capsule reaches 0.05 below the pivot, so the goat rests with its pivot above the ground: the ground ray
 		// (CharacterController) starts outside the ground, and the camera ray (CameraMovement) inside the goat's own capsule.
@@ -274,15 +277,16 @@ public static partial class Host
 		CharacterController controller = go.AddComponent<CharacterController>();
 		controller.speed = 8;
 		controller.rotationSpeed = 3;
-		controller.jumpForce = 350;
-		controller.jetForce = 15;
+		controller.jumpForce = 17500;
+		controller.jetForce = 600;
 		controller.soundProbability = 30;
 		controller.sounds = new AudioClip[] { Clip(name + "-1", 0.5f), Clip(name + "-2", 0.5f), Clip(name + "-3", 0.5f) };
 		DonePlayerHealth health = go.AddComponent<DonePlayerHealth>();
-		health.fullHealth = 100;
+		// The rhino (unit 8, mission 8's tank fighter) is tougher and hits harder.
+		health.fullHealth = name == "Rhino" ? 400 : 100;
 		health.reviveTime = 10;
 		Obj("CameraAnchor", go.transform, new Vector3(0, 4, -6));
-		Trigger(Obj("HitTrigger", go.transform, new Vector3(0, 1, 0.8f)), 1.2f).gameObject.AddComponent<HitTrigger>().damageForce = 10;
+		Trigger(Obj("HitTrigger", go.transform, new Vector3(0, 1, 0.8f)), 1.2f).gameObject.AddComponent<HitTrigger>().damageForce = name == "Rhino" ? 40 : 10;
 		Obj<ParticleSystem>(name + "VomitParticles", go.transform, new Vector3(0, 1.2f, 0.8f));
 		Transform jets = Obj(name + "JetParticles", go.transform, new Vector3(0, 0.5f, -0.5f)).transform;
 		Obj<ParticleEmitter>("JetLeft", jets, new Vector3(-0.3f, 0, 0));
@@ -329,13 +333,14 @@ public static partial class Host
 		return go;
 	}
 
-	// A mission giver: no body of its own, a trigger the goat's HitTrigger meets (tag MissionStart) and an animator to talk.
+	// A mission giver: no body of its own, a trigger the goat's HitTrigger meets (tag MissionStart) and an animator to talk;
+	// small, so the spot a mission sets the goat on at its start lies outside it and the start panel goes.
 	static GameObject Giver(string name)
 	{
 		GameObject go = Obj(name, null, Vector3.zero, "MissionStart");
 		go.AddComponent<Animator>();
 		go.AddComponent<AudioSource>();
-		Trigger(go, 1.5f).center = new Vector3(0, 1, 0);
+		Trigger(go, 0.5f).center = new Vector3(0, 1, 0);
 		return go;
 	}
 

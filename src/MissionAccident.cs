@@ -47,6 +47,7 @@ public class MissionAccident : Mission {
 
 	public override void OnMissionStarted(){
 		base.OnMissionStarted();
+		player = GameObject.FindGameObjectWithTag("Player");
 
 		float delay = 9.0f;
 

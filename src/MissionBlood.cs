@@ -41,6 +41,7 @@ public class MissionBlood : Mission {
 
 	public override void OnMissionStarted(){
 		base.OnMissionStarted();
+		player = GameObject.FindGameObjectWithTag("Player");
 
 		float delay = 9.0f;
 

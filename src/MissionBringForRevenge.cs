@@ -38,6 +38,7 @@ public class MissionBringForRevenge : Mission
 	public override void OnMissionStarted()
 	{
 		base.OnMissionStarted();
+		player = GameObject.FindGameObjectWithTag("Player");
 		float num = 14.5f;
 		HideHud(num, true);
 		cameraMovement.DelayCameraFollow(num);

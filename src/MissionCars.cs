@@ -44,6 +44,7 @@ public class MissionCars : Mission
 	public override void OnMissionStarted()
 	{
 		base.OnMissionStarted();
+		player = GameObject.FindGameObjectWithTag("Player");
 		float num = 11f;
 		HideHud(num, true);
 		cameraMovement.DelayCameraFollow(num);

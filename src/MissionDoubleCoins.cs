@@ -58,6 +58,7 @@ public class MissionDoubleCoins : Mission
     public override void OnMissionStarted()
     {
         base.OnMissionStarted();
+        player = GameObject.FindGameObjectWithTag("Player");
 
         LockCoinsSpawn(false);
 

@@ -54,6 +54,7 @@ public class MissionEndOfTheLine : Mission
         LockPropsSpawn(true);
 
         base.OnMissionStarted();
+        player = GameObject.FindGameObjectWithTag("Player");
         var introDelay = 11f;
         HideHud(introDelay, true);
         cameraMovement.DelayCameraFollow(introDelay);

@@ -76,6 +76,7 @@ public class MissionEpidemy : Mission
     public override void OnMissionStarted()
     {
         base.OnMissionStarted();
+        player = GameObject.FindGameObjectWithTag("Player");
 
         float duration = 9f;
         

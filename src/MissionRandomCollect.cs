@@ -80,6 +80,7 @@ public class MissionRandomCollect : Mission
     public override void OnMissionStarted()
     {
         base.OnMissionStarted();
+        player = GameObject.FindGameObjectWithTag("Player");
 
         float duration = 5.5f;
 

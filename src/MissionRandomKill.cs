@@ -101,6 +101,7 @@ public class MissionRandomKill : Mission {
 	public override void OnMissionStarted() {
 		LockNPCSpawn(true);
 		base.OnMissionStarted ();
+		player = GameObject.FindGameObjectWithTag("Player");
 		float f = 5.5f;
 		HideHud (f, true);
 		cameraMovement.DelayCameraFollow (f);

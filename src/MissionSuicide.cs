@@ -49,6 +49,7 @@ public class MissionSuicide : Mission {
 
 	public override void OnMissionStarted() {
 		base.OnMissionStarted ();
+		player = GameObject.FindGameObjectWithTag("Player");
 		float f = 15.8f;
 		HideHud (f, true);
 		cameraMovement.DelayCameraFollow (f);

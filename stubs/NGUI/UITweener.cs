@@ -1,9 +1,12 @@
-// Stand-in for the NGUI interface library: tweens that play a value on their object over scaled time and report when done.
+// Stand-in for the NGUI interface library: tweens that play a value on their object over real time, as NGUI's default ignoreTimeScale does, and report when done.
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
+	public enum Style { Once, Loop, PingPong }
+
 	public float duration = 1f, delay;
+	public Style style;
 	public GameObject eventReceiver;
 	public string callWhenFinished;
 
@@ -24,7 +27,7 @@ public abstract class UITweener : MonoBehaviour
 
 	protected void Update()
 	{
-		float dt = Time.deltaTime;
+		float dt = Engine.FrameTime;
 		if (!mStarted)
 		{
 			mWaited += dt;
@@ -36,6 +39,12 @@ public abstract class UITweener : MonoBehaviour
 		mFactor = duration > 0f ? Mathf.Clamp(mFactor + mDirection * dt / duration, 0f, 1f) : end;
 		Apply(mFactor);
 		if (mFactor != end) return;
+		if (style != Style.Once)
+		{
+			if (style == Style.PingPong) mDirection = -mDirection;
+			else mFactor = 1f - end;
+			return;
+		}
 		enabled = false;
 		mStarted = false;
 		mWaited = 0f;

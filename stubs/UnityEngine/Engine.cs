@@ -28,7 +28,7 @@ namespace UnityEngine
 	public static class Engine
 	{
 		const int NextFrame = 0, Seconds = 1, EndOfFrame = 2;
-		const float FrameTime = 0.02f;
+		internal const float FrameTime = 0.02f;
 
 		internal static readonly List<GameObject> scene = new List<GameObject>();
 		internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
