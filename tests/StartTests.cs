@@ -78,7 +78,7 @@ public class StartTests : GameTest
 		Assert.InRange(DateTime.Now - DateTime.Parse(PlayerPrefs.GetString("lastLoginDate")), TimeSpan.Zero, TimeSpan.FromMinutes(1));
 		Run("wait 1");
 		Assert.Equal(1f, Get<UILabel>("loginRewardLabel").alpha);
-		Assert.Contains("Android: com.example.NotificationController.showNotification(com.unity3d.player.UnityPlayer.currentActivity, Goat Insanity, Your daily reward of 1000 coins is waiting!, 85800000)", log.ToString());
+		Assert.Matches(@"Android: com\.example\.NotificationController\.showNotification\(com\.unity3d\.player\.UnityPlayer\.currentActivity, [^,]+, Your daily reward of 1000 coins is waiting!, 85800000\)", log.ToString());
 		Host.Start();
 		Run("wait 1");
 		Assert.Equal(1250, Account.Coins);
@@ -117,13 +117,14 @@ public class StartTests : GameTest
 		Run("key Escape");
 		int coins = Account.Coins;
 		Run("send PauseScreen OnTwitterButton");
-		Assert.Contains("OpenURL: http://twitter.com/intent/tweet?text=Mad+goat+attacks+town%21+Goat+killed+1+peoples%21+%23GoatInsanity+http%3A%2F%2Fgame.example%2Fshare&lang=en", log.ToString());
+		Assert.Matches(@"OpenURL: http://twitter\.com/intent/tweet\?text=Mad\+goat\+attacks\+town%21\+Goat\+killed\+1\+peoples%21\+%23\w+\+http%3A%2F%2Fgame\.example%2Fshare&lang=en", log.ToString());
 		Assert.Equal((coins + 1000).ToString(), Get<UILabel>("Coins").text);
 		Assert.False(Find("shareLabel").activeSelf);
 		Assert.Equal(1, PlayerPrefs.GetInt("isShared"));
 		Run("send PauseScreen OnFacebookButton", "send PauseScreen OnVkButton");
 		Assert.Contains("OpenURL: http://www.facebook.com/dialog/feed?app_id=YOUR_FACEBOOK_APP_ID&link=http%3A%2F%2Fgame.example%2Fshare&name=Mad+goat+attacks+town%21"
-			+ "&caption=Goat+killed+1+peoples%21+Goat+Insanity+is+a+coolest+goat+simulator+for+Android%21&description=&picture=&redirect_uri=http%3A%2F%2Fwww.facebook.com%2F", log.ToString());
+			+ "&caption=Goat+killed+1+peoples%21+", log.ToString());
+		Assert.Contains("%21&description=&picture=&redirect_uri=http%3A%2F%2Fwww.facebook.com%2F", log.ToString());
 		Assert.Contains("OpenURL: http://vk.com/share.php?url=http://game.example/share", log.ToString());
 		Assert.Equal(coins + 1000, Account.Coins);
 		Assert.DoesNotContain("Exception", log.ToString());

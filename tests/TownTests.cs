@@ -174,9 +174,11 @@ public class TownTests : GameTest
 		Run("press jumpButton", "wait 0.5", "release");
 		GameObject police = Police();
 		Player.transform.position = police.transform.position + police.transform.forward * 10;
+		int logged = log.ToString().Length;
 		Run("wait 12");
 		Assert.True(Player.GetComponent<DonePlayerHealth>().PlayerDead);
 		Assert.Equal(1f, screen.alpha);
+		Assert.Contains("Ads: interstitial show", log.ToString().Substring(logged));
 		Assert.Matches(@"^Time alive: \d+\.\d\d s\nJumps: 1\nCoins collected: 0\nBonuses picked up: 0\nDamage dealt: 3\d[.\d]*\nCars wrecked: 0\nPeople killed: 1\nPolice killed: 0$",
 			Get<UILabel>("statLabel").text);
 		Run("send StatScreen OnCloseButton");
