@@ -22,8 +22,5 @@ namespace GoogleMobileAds.Api
 
 	public enum AdPosition { Top }
 
-	public class AdFailedToLoadEventArgs : EventArgs
-	{
-		public string Message { get; set; }
-	}
+	public class AdFailedToLoadEventArgs : EventArgs { }
 }

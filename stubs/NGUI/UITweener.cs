@@ -3,7 +3,7 @@ using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Style { Once, Loop, PingPong }
+	public enum Style { Once, PingPong }
 
 	public float duration = 1f, delay;
 	public Style style;
@@ -39,10 +39,9 @@ public abstract class UITweener : MonoBehaviour
 		mFactor = duration > 0f ? Mathf.Clamp(mFactor + mDirection * dt / duration, 0f, 1f) : end;
 		Apply(mFactor);
 		if (mFactor != end) return;
-		if (style != Style.Once)
+		if (style == Style.PingPong)
 		{
-			if (style == Style.PingPong) mDirection = -mDirection;
-			else mFactor = 1f - end;
+			mDirection = -mDirection;
 			return;
 		}
 		enabled = false;

@@ -100,9 +100,8 @@ namespace UnityEngine
 	public class ParticleEmitter : Component
 	{
 		public bool emit = true;
-		public int particleCount;
 
-		public void Emit(int count) { particleCount += count; }
+		public void Emit(int count) { }
 	}
 
 	// Walks straight toward its destination at its speed each frame, turning to face the way it goes.
@@ -115,7 +114,6 @@ namespace UnityEngine
 
 		public Vector3 destination
 		{
-			get { return m_Destination; }
 			set { m_Destination = value; hasDestination = true; }
 		}
 
@@ -137,7 +135,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum RenderingPath { UsePlayerSettings = -1, VertexLit = 0, Forward = 1, DeferredLighting = 2 }
+	public enum RenderingPath { UsePlayerSettings = -1, VertexLit = 0, Forward = 1 }
 
 	public class Camera : Behaviour
 	{
@@ -192,16 +190,10 @@ namespace UnityEngine
 	{
 		Keyframe[] m_Keys;
 
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-		public Keyframe[] keys
+		public AnimationCurve(params Keyframe[] keys)
 		{
-			get { return (Keyframe[])m_Keys.Clone(); }
-			set
-			{
-				m_Keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
-				Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time));
-			}
+			m_Keys = keys == null ? new Keyframe[0] : (Keyframe[])keys.Clone();
+			Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time));
 		}
 
 		public float Evaluate(float time)

@@ -609,7 +609,7 @@ namespace UnityEngine
 		public static float realtimeSinceStartup { get { return Engine.realtime; } }
 	}
 
-	public enum KeyCode { None = 0, Escape = 27 }
+	public enum KeyCode { Escape = 27 }
 
 	public static class Input
 	{

@@ -6,7 +6,7 @@ namespace UnityEngine
 {
 	public enum ForceMode { Force = 0, Impulse = 1 }
 
-	public enum CollisionDetectionMode { Discrete = 0, Continuous = 1, ContinuousDynamic = 2 }
+	public enum CollisionDetectionMode { ContinuousDynamic = 2 }
 
 	public class Collider : Component
 	{
@@ -224,7 +224,7 @@ namespace UnityEngine
 						if (col == null || col.destroyed || !col.enabled || !Hit(origin, d, col.bounds, out t, out normal) || t > best) continue;
 						best = t;
 						found = true;
-						hitInfo = new RaycastHit { point = origin + d * t, normal = normal, distance = t, collider = col };
+						hitInfo = new RaycastHit { point = origin + d * t, normal = normal, collider = col };
 					}
 			return found;
 		}

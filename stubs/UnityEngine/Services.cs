@@ -118,12 +118,6 @@ namespace UnityEngine
 			Save();
 		}
 
-		public static void DeleteAll()
-		{
-			Values.Clear();
-			Save();
-		}
-
 		public static void Save()
 		{
 			var lines = new List<string>();
@@ -162,7 +156,6 @@ namespace UnityEngine
 
 		public AndroidJavaObject(string className, params object[] args) { this.className = className; }
 
-		public void Call(string methodName, params object[] args) { Log(methodName, args); }
 		public void CallStatic(string methodName, params object[] args) { Log(methodName, args); }
 
 		public T GetStatic<T>(string fieldName)
