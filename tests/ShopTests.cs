@@ -95,8 +95,13 @@ public class ShopTests : GameTest
 	[Fact]
 	public void J18_BuyCoinsScreenOpensTheShopOnItsCoinsTab()
 	{
+		Account.MissionStep = 2;
+		Host.Start();
 		Resume();
-		Run("wait 18", "send HUD OnReviveButton");
+		Player.GetComponent<DonePlayerHealth>().TakeDamage(100);
+		Run("wait 0.5");
+		Assert.True(Find("RevivePanel").activeSelf);
+		Run("send HUD OnReviveButton");
 		Assert.True(Find("PauseScreen").activeSelf);
 		Assert.True(Find("BuyCoinsScreen").activeSelf);
 		Run("send BuyCoinsScreen OnYesButton");
