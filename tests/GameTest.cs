@@ -79,4 +79,12 @@ public abstract class GameTest : IDisposable
 	{
 		Run("send PauseScreen OnCloseButton");
 	}
+
+	// A fresh level at that mission step, resumed; at step 2 the town plays at once, mission 2 waiting at its giver.
+	protected static void Restart(int missionStep)
+	{
+		Account.MissionStep = missionStep;
+		Host.Start();
+		Resume();
+	}
 }

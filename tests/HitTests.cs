@@ -11,7 +11,7 @@ public class HitTests : GameTest
 	public void RammingDamagesBySpeedUpgradeAndQuadDamage(int upgradeStep, bool quad, int dragY, float damage)
 	{
 		Account.DamageUpgradeUpgradeStep = upgradeStep;
-		PlayTests.Play();
+		Restart(2);
 		if (quad)
 			PlayTests.Place("PICK-QuadDamage", 0);
 		Run("press Joystick 200 500", "drag 200 " + dragY, "wait 0.1");

@@ -90,13 +90,6 @@ public class MissionTests : GameTest
 		Assert.DoesNotContain("Exception", log.ToString());
 	}
 
-	static void Step(int step)
-	{
-		Account.MissionStep = step;
-		Host.Start();
-		Resume();
-	}
-
 	[Fact]
 	public void J19_MissionFirst()
 	{
@@ -120,7 +113,7 @@ public class MissionTests : GameTest
 	[Fact]
 	public void J19_MissionBringForRevenge()
 	{
-		Step(2);
+		Restart(2);
 		Begin();
 		Run("wait 1.1");
 		Intro("ui.mission_revenge_title", "ui.mission_revenge_1");
@@ -141,7 +134,7 @@ public class MissionTests : GameTest
 	[Fact]
 	public void J19_MissionCars()
 	{
-		Step(3);
+		Restart(3);
 		Begin();
 		Run("wait 2.1");
 		Intro("ui.mission_cars_title", "ui.mission_cars_1");
@@ -162,7 +155,7 @@ public class MissionTests : GameTest
 	[Fact]
 	public void J19_MissionAccident()
 	{
-		Step(4);
+		Restart(4);
 		Begin();
 		Run("wait 0.6");
 		Intro("ui.mission_accident_title", "ui.mission_accident_1");
@@ -177,7 +170,7 @@ public class MissionTests : GameTest
 	[Fact]
 	public void J19_MissionBlood()
 	{
-		Step(5);
+		Restart(5);
 		Begin();
 		Run("wait 0.6");
 		Intro("ui.mission_blood_title", "ui.mission_blood_1");
@@ -197,7 +190,7 @@ public class MissionTests : GameTest
 	[Fact]
 	public void J19_GoatDiesMissionFailedAndOfferedAgain()
 	{
-		Step(2);
+		Restart(2);
 		Begin();
 		Run("wait 14.6");
 		At(116, 64);

@@ -5,18 +5,11 @@ using Xunit;
 
 public class MoreMissionTests : GameTest
 {
-	static void Load(int step)
-	{
-		Account.MissionStep = step;
-		Host.Start();
-		Resume();
-	}
-
 	// Reloads the level at step 10 until the repeatable mission drawn is T.
 	static void LoadRepeatable<T>() where T : Mission
 	{
 		do
-			Load(10);
+			Restart(10);
 		while (!(Current() is T));
 	}
 
@@ -95,7 +88,7 @@ public class MoreMissionTests : GameTest
 	[Fact]
 	public void J19_MissionEpidemyCollectsThreeSamplesAndReturns()
 	{
-		Load(6);
+		Restart(6);
 		StartAtGiver("ui.mission_epidemy_title", "ui.mission_epidemy_1");
 		Run("wait 8");
 		Assert.True(Find("HUD").activeSelf);
@@ -119,7 +112,7 @@ public class MoreMissionTests : GameTest
 	[Fact]
 	public void J19_MissionSuicideReachesTheManOnTheRoof()
 	{
-		Load(7);
+		Restart(7);
 		StartAtGiver("ui.mission_suicide_title", "ui.mission_suicide_1");
 		Run("wait 15");
 		Assert.True(Find("HUD").activeSelf);
@@ -136,7 +129,7 @@ public class MoreMissionTests : GameTest
 	[Fact]
 	public void J19_MissionTankTheRhinoBeatsTankAndSoldiersThenTheGoatComesBack()
 	{
-		Load(8);
+		Restart(8);
 		StartAtGiver("ui.mission_tank_title", "ui.mission_tank_1");
 		Assert.Equal("Rhino", Player.name);
 		Run("wait 8");
@@ -153,7 +146,7 @@ public class MoreMissionTests : GameTest
 	[Fact]
 	public void J19_MissionEndOfTheLineEndingAKillsTheCrookedOfficer()
 	{
-		Load(9);
+		Restart(9);
 		StartAtGiver("ui.mission_endoftheline_title", "ui.mission_endoftheline_1");
 		Run("wait 10");
 		At(new Vector3(176, 0, 121));
@@ -245,7 +238,7 @@ public class MoreMissionTests : GameTest
 	[Fact]
 	public void J20_RepeatableMissionIsNeverTheSameTwiceRunning()
 	{
-		Load(10);
+		Restart(10);
 		for (int i = 0; i < 4; i++)
 		{
 			Mission done = Current();

@@ -7,14 +7,6 @@ using Xunit;
 
 public class PlayTests : GameTest
 {
-	// Mission 2 waits for its giver, so the town plays at once, with no intro and coins about.
-	internal static void Play()
-	{
-		Account.MissionStep = 2;
-		Host.Start();
-		Resume();
-	}
-
 	// A prefab placed where the goat's HitTrigger reaches it.
 	internal static GameObject Place(string prefab, float ahead)
 	{
@@ -40,7 +32,7 @@ public class PlayTests : GameTest
 	[Fact]
 	public void J4_JoystickMovesAndTurnsTheGoat()
 	{
-		Play();
+		Restart(2);
 		Transform goat = Player.transform, knob = Find("joystickImage").transform;
 		Vector3 start = goat.position, forward = goat.forward;
 		Run("press Joystick 200 500", "drag 200 900", "wait 1");
@@ -63,7 +55,7 @@ public class PlayTests : GameTest
 	[Fact]
 	public void J5_JumpOncePerPressThenJetpackInTheAir()
 	{
-		Play();
+		Restart(2);
 		Transform goat = Player.transform;
 		CharacterController cc = Player.GetComponent<CharacterController>();
 		AudioSource jet = Get<AudioSource>("JetAudioSource");
@@ -97,7 +89,7 @@ public class PlayTests : GameTest
 	[Fact]
 	public void J6_VomitShotsSprayAPersonInFront()
 	{
-		Play();
+		Restart(2);
 		CharacterController cc = Player.GetComponent<CharacterController>();
 		Place("PICK-Vomit", 0);
 		Run("wait 0.02");
@@ -137,7 +129,7 @@ public class PlayTests : GameTest
 	[Fact]
 	public void J7_RamAPersonToDeath()
 	{
-		Play();
+		Restart(2);
 		Run("wait 0.1");
 		EnemyHealth person = All<EnemyHealth>().First(e => e.enemyType == EnemyHealth.EnemyType.civilian && e.GetComponentInChildren<Unspawn>() != null);
 		SpawnPoint point = person.GetComponentInChildren<Unspawn>().spawnPoint;
@@ -165,7 +157,7 @@ public class PlayTests : GameTest
 	[Fact]
 	public void J8_PickUpCoinsAndBonuses()
 	{
-		Play();
+		Restart(2);
 		Run("wait 0.1");
 		AudioSource coinSound = Get<AudioSource>("CoinsAudioSource");
 		Transform goat = Player.transform;
@@ -203,7 +195,7 @@ public class PlayTests : GameTest
 	public void J25_MusicAndEffectsFollowTheSettings()
 	{
 		Account.IsMusicEnabled = Account.IsSfxEnabled = false;
-		Play();
+		Restart(2);
 		AudioSource music = Get<AudioSource>("MusicAudioSource"), effects = Get<AudioSource>("GameController");
 		AudioSource coinSound = Get<AudioSource>("CoinsAudioSource"), jet = Get<AudioSource>("JetAudioSource");
 		Run("press jumpButton", "wait 0.1", "release");
@@ -237,7 +229,7 @@ public class PlayTests : GameTest
 	[Fact]
 	public void J27_CoinsSpinSwarmsTurnAnimatorsMoveInPauseTestButtonCyclesTheUnit()
 	{
-		Play();
+		Restart(2);
 		SwarmCenter swarm = new GameObject("Swarm").AddComponent<SwarmCenter>();
 		swarm.speed = 90;
 		Run("wait 0.1");

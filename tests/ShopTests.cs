@@ -95,9 +95,7 @@ public class ShopTests : GameTest
 	[Fact]
 	public void J18_BuyCoinsScreenOpensTheShopOnItsCoinsTab()
 	{
-		Account.MissionStep = 2;
-		Host.Start();
-		Resume();
+		Restart(2);
 		Player.GetComponent<DonePlayerHealth>().TakeDamage(100);
 		Run("wait 0.5");
 		Assert.True(Find("RevivePanel").activeSelf);

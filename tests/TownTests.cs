@@ -105,19 +105,11 @@ public class TownTests : GameTest
 		Assert.DoesNotContain("Exception", log.ToString());
 	}
 
-	// A fresh level with mission 2 waiting at its giver: the goat is outside any mission.
-	static void Outside()
-	{
-		Account.MissionStep = 2;
-		Host.Start();
-		Resume();
-	}
-
 	[Fact]
 	public void J11_DeadGoatRevivesForCoinsOrComesBackAtASpawnPoint()
 	{
 		Account.Coins = 100;
-		Outside();
+		Restart(2);
 		Kill(Spawned("SpawnPointNPC-1"));
 		Run("wait 2");
 		int coins = Account.Coins;
@@ -160,7 +152,7 @@ public class TownTests : GameTest
 	[Fact]
 	public void J12_StatScreenShowsALifesFiguresOutsideAMissionOnly()
 	{
-		Outside();
+		Restart(2);
 		UIPanel screen = Get<UIPanel>("StatScreen");
 		Player.transform.position = new Vector3(135, -0.65f, -9);
 		Run("wait 0.2");
@@ -192,7 +184,7 @@ public class TownTests : GameTest
 	{
 		Assert.Equal(16, GameObject.FindGameObjectsWithTag("CityQuad").Length);
 		Assert.Equal("Quad2-3", Find("Block-1").transform.parent.name);
-		Outside();
+		Restart(2);
 		Run("wait 0.5");
 		foreach (string point in new[] { "NPC-1", "NPC-4", "Props-1", "Props-2", "Coins-1", "Coins-2" })
 			Assert.NotNull(Spawned("SpawnPoint" + point));
@@ -236,7 +228,7 @@ public class TownTests : GameTest
 	[Fact]
 	public void J22_CameraFollowsLooksDownAtTheDeadAndGivesWayToMissions()
 	{
-		Outside();
+		Restart(2);
 		Transform cam = Find("Main Camera").transform;
 		CameraMovement movement = cam.GetComponent<CameraMovement>();
 		Run("press Joystick 200 500", "drag 200 600", "wait 1", "release", "wait 4");
