@@ -40,7 +40,8 @@ public static partial class Host
 		Asset(null, mapCoin);
 		MissionPrefabs();
 
-		// The scene, in the order it wakes.
+		// The scene, in the order it wakes. The UI Root comes first, so PlayerSpawned reaches the HUD before a mission hides it.
+		Transform ui = Obj<UIRoot>("UI Root", null, Vector3.zero).transform;
 		GameObject gc = Obj("GameController", null, Vector3.zero, "GameController");
 		gc.AddComponent<AudioSource>();
 		gc.AddComponent<DoneHashIDs>();
@@ -85,6 +86,9 @@ public static partial class Host
 			box.center = new Vector3(0, b.z / 2, 0);
 			box.size = new Vector3(w, b.z, w);
 		}
+		SwarmCenter swarm = Obj<SwarmCenter>("Swarm", null, new Vector3(150, 12, 60));
+		swarm.speed = 30;
+		Obj("Bird", swarm.transform, new Vector3(4, 0, 0));
 		CityQuadsBreaker breaker = city.AddComponent<CityQuadsBreaker>();
 		breaker.quadSize = 4;
 		breaker.BreakToQuads();
@@ -112,12 +116,11 @@ public static partial class Host
 		for (int i = 0; i < coinPoints.Length; i++)
 			Spawner("SpawnPointCoins", i, coinPoints[i], 3, mapCoin, flat);
 
-		BuildUI();
+		BuildUI(ui);
 	}
 
-	static void BuildUI()
+	static void BuildUI(Transform root)
 	{
-		Transform root = Obj<UIRoot>("UI Root", null, Vector3.zero).transform;
 		root.GetComponent<UIRoot>().minimumHeight = 720;
 
 		HUD hud = Obj<HUD>("HUD", root, Vector3.zero);
@@ -222,7 +225,8 @@ public static partial class Host
 		Asset("Missions/MissionTank/NPC-Soldier-1-M", Person("NPC-Soldier-1-M", true, 60, true));
 		foreach (string path in new[] { "MissionFirst/NPC-Male-3-M", "MissionCars/NPC-Male-1-M", "MissionCars/NPC-Male-5-M", "MissionAccident/NPC-Male-6-M",
 			"MissionAccident/NPC-Female-6-M", "MissionBlood/NPC-Female-1-M", "MissionBlood/NPC-Female-3-M", "MissionBlood/NPC-Male-2-M", "MissionSuicide/NPC-Male-1-M" })
-			Asset("Missions/" + path, Person(path.Substring(path.IndexOf('/') + 1), false, 30, false));
+			// The two a mission fits with a body of its own come without one.
+			Asset("Missions/" + path, Person(path.Substring(path.IndexOf('/') + 1), false, 30, false, path != "MissionBlood/NPC-Male-2-M" && path != "MissionSuicide/NPC-Male-1-M"));
 		foreach (string name in new[] { "PROP-Car-3", "PROP-Car-6", "PROP-Car-8", "PROP-Car-12" })
 			Asset("Missions/MissionCars/" + name, Car(name, 40, 2000, 5));
 		Asset("Missions/MissionCars/CompassAnchor", Obj("CompassAnchor", null, new Vector3(89, 0, 0)));
@@ -273,6 +277,7 @@ public static partial class Host
 		// (CharacterController) starts outside the ground, and the camera ray (CameraMovement) inside the goat's own capsule.
 		Capsule(go, 0.5f, 0.95f);
 		go.AddComponent<Animator>();
+		go.AddComponent<AnimateWhenPause>();
 		go.AddComponent<AudioSource>();
 		CharacterController controller = go.AddComponent<CharacterController>();
 		controller.speed = 8;
@@ -301,7 +306,8 @@ public static partial class Host
 	}
 
 	// People, police and soldiers; mission extras (active = false) wait with their behaviours off until a mission turns them on.
-	static GameObject Person(string name, bool soldier, float health, bool active)
+	// Only police and soldiers come with their shooting on: civilians walk and never fight.
+	static GameObject Person(string name, bool soldier, float health, bool active, bool body = true)
 	{
 		GameObject go = Obj(name, null, Vector3.zero, "Enemy");
 		go.AddComponent<Animator>();
@@ -311,10 +317,13 @@ public static partial class Host
 		h.maxCoins = 3;
 		h.enemyType = soldier ? EnemyHealth.EnemyType.soldier : EnemyHealth.EnemyType.civilian;
 		h.isMale = !name.Contains("Female");
-		Rigidbody body = go.AddComponent<Rigidbody>();
-		body.mass = 50;
-		body.drag = 5;
-		body.freezeRotation = true;
+		if (body)
+		{
+			Rigidbody rb = go.AddComponent<Rigidbody>();
+			rb.mass = 50;
+			rb.drag = 5;
+			rb.freezeRotation = true;
+		}
 		Capsule(go, 0.4f, 1);
 		go.AddComponent<NavMeshAgent>().stoppingDistance = 0.8f;
 		DoneEnemyAI ai = go.AddComponent<DoneEnemyAI>();
@@ -329,7 +338,8 @@ public static partial class Host
 		sight.fieldOfViewAngle = 110;
 		Trigger(sight.gameObject, 15);
 		Obj<ParticleSystem>("VomitParticles", go.transform, new Vector3(0, 1.6f, 0.3f));
-		ai.enabled = shooting.enabled = animation.enabled = sight.enabled = active;
+		ai.enabled = animation.enabled = sight.enabled = active;
+		shooting.enabled = active && soldier;
 		return go;
 	}
 

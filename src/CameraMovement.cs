@@ -25,6 +25,10 @@ public class CameraMovement : MonoBehaviour {
     private Quaternion defaultRotation;
     #endregion
 
+    private void Awake() {
+        defaultRotation = transform.localRotation;
+    }
+
     /// <summary>
     /// relCameraPosMag is the anchor distance minus 0.5; an anchor 5 units away gives 4.5, used as
     /// both ray length and fallback height.
@@ -33,7 +37,6 @@ public class CameraMovement : MonoBehaviour {
         // init all needed things in this method
 		player = GameObject.FindGameObjectWithTag("Player").transform;
 		cameraAnchor = GameObject.Find ("CameraAnchor").transform;
-        defaultRotation = transform.localRotation;
         relCameraPos = cameraAnchor.position - player.position;
         // height of raycasting ray
         relCameraPosMag = relCameraPos.magnitude - 0.5f;

@@ -81,12 +81,13 @@ public class CityQuadsBreaker : MonoBehaviour
             var ts = quad.GetComponentsInChildren<Transform>();
             foreach (var t in ts)
             {
+                if (t == quad.transform) continue;
                 countTs++;
                 sumPos += t.localPosition;
             }
 
-            // countTs is never zero, because the quad's own transform is included.
-            var centerPos = sumPos / countTs;
+            // The quad's own transform is left out; a quad with no blocks keeps its anchor at the quad.
+            var centerPos = sumPos / Mathf.Max(countTs, 1);
 
             var anchor = new GameObject(quad.gameObject.name + "-Anchor");
             // CityQuad searches for this tag.

@@ -1,7 +1,7 @@
 /*
  * Walks the enemy through its NavMeshAgent from wayPoint to a random one of its next at
- * patrolSpeed. A soldier whose sight sees the player while hate is up chases him at chaseSpeed. A
- * dead enemy, or one with no waypoint and nobody to chase, stands still.
+ * patrolSpeed. One whose DoneEnemyShooting is enabled and whose sight sees the player while hate is
+ * up chases him at chaseSpeed. A dead enemy, or one with no waypoint and nobody to chase, stands still.
  */
 using UnityEngine;
 
@@ -16,6 +16,7 @@ public class DoneEnemyAI : MonoBehaviour
 	private NavMeshAgent nav;
 	private EnemyHealth enemyHealth;
 	private DoneEnemySight sight;
+	private DoneEnemyShooting shooting;
 	private HateController hateController;
 	private GameObject player;
 
@@ -24,6 +25,7 @@ public class DoneEnemyAI : MonoBehaviour
 		nav = GetComponent<NavMeshAgent>();
 		enemyHealth = GetComponent<EnemyHealth>();
 		sight = GetComponentInChildren<DoneEnemySight>();
+		shooting = GetComponent<DoneEnemyShooting>();
 		hateController = GameObject.FindGameObjectWithTag("GameController").GetComponent<HateController>();
 	}
 
@@ -35,8 +37,7 @@ public class DoneEnemyAI : MonoBehaviour
 		{
 			MoveTo(transform.position, 0);
 		}
-		else if (enemyHealth != null && enemyHealth.enemyType == EnemyHealth.EnemyType.soldier
-			&& sight != null && sight.playerInSight && hateController.HasHate())
+		else if (shooting != null && shooting.enabled && sight != null && sight.playerInSight && hateController.HasHate())
 		{
 			if (player == null)
 				player = GameObject.FindGameObjectWithTag("Player");

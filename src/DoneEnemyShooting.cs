@@ -1,5 +1,5 @@
 /*
- * A soldier that sees the player within range while hate is up fires once every interval seconds:
+ * An enemy that sees the player within range while hate is up fires once every interval seconds:
  * the attack pulse, the shot sound and damage to the player. Without a DoneEnemySight in its
  * children it never fires.
  */
@@ -31,8 +31,7 @@ public class DoneEnemyShooting : MonoBehaviour
 
 	void Update()
 	{
-		if (sight == null || !sight.playerInSight || enemyHealth == null || enemyHealth.health <= 0
-			|| enemyHealth.enemyType != EnemyHealth.EnemyType.soldier || !hateController.HasHate())
+		if (sight == null || !sight.playerInSight || enemyHealth == null || enemyHealth.health <= 0 || !hateController.HasHate())
 			return;
 		GameObject player = GameObject.FindGameObjectWithTag("Player");
 		if (player == null || (player.transform.position - transform.position).magnitude > range)

@@ -244,9 +244,7 @@ public class MissionFirst : Mission
         Destroy(enemyTrigger);
         Destroy(targetAreaTrigger);
         
-        OnPauseChanged(false);
-        
-        FadeScreen();
+        base.MissionFailed();
     }
     #endregion
     

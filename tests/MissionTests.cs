@@ -110,6 +110,37 @@ public class MissionTests : GameTest
 		Assert.Equal("NPC-Police-3-M", Giver().name);
 	}
 
+	// The man, armed after the second intro, shoots the goat dead: mission 1 fails, the new goat walks, the next resume starts it again.
+	[Fact]
+	public void J19_MissionFirstArmedManShootsTheGoatDeadAndTheMissionStartsAgain()
+	{
+		Resume();
+		Run("wait 17.6");
+		GameObject man = GameObject.Find("NPC-Male-3-M");
+		At(210, 16);
+		Run("wait 5");
+		DonePlayerHealth health = Player.GetComponent<DonePlayerHealth>();
+		Run("wait 3");
+		Assert.True(man.GetComponentInChildren<DoneEnemySight>().playerInSight);
+		Assert.True(health.Health < 100);
+		for (int i = 0; i < 20 && !health.PlayerDead; i++)
+			Run("wait 1");
+		Assert.True(health.PlayerDead);
+		Assert.Equal(I18n.GetString("ui.mission_failed"), Get<UILabel>("missionPassed").text);
+		Assert.Contains("Analytics: EndMission mission=MissionFirst passed=False", log.ToString());
+		Assert.Equal(1, Account.MissionStep);
+		Run("wait 10");
+		Assert.NotSame(health.gameObject, Player);
+		Vector3 start = Player.transform.position;
+		Run("press Joystick 200 500", "drag 200 900", "wait 0.5", "release");
+		Assert.InRange((Player.transform.position - start).magnitude, 2, 5);
+		Run("send HUD OnPauseButton");
+		Resume();
+		Run("wait 4.1");
+		Intro("ui.mission_first_title", "ui.mission_first_1");
+		Assert.DoesNotContain("Exception", log.ToString());
+	}
+
 	[Fact]
 	public void J19_MissionBringForRevenge()
 	{
@@ -181,7 +212,8 @@ public class MissionTests : GameTest
 		At(105, 32);
 		Run("wait 7.1");
 		At(44, 39);
-		Run("wait 5.1");
+		// Control comes back after 5 s; the last volunteer still stands 6 s later.
+		Run("wait 11.1");
 		Kill(GameObject.Find("NPC-Male-2-M"));
 		Run("wait 4.8");
 		Passed(25, 6, 208, 33);

@@ -143,6 +143,34 @@ public class MoreMissionTests : GameTest
 		Assert.Equal(new Vector3(137, -0.3f, 53), Passed("MissionTank", 9).transform.position);
 	}
 
+	// The soldiers shoot the rhino dead: the HUD follows its health, the mission fails and is offered again.
+	[Fact]
+	public void J19_MissionTankTheRhinoShotDeadFailsAndTheMissionIsOfferedAgain()
+	{
+		Restart(8);
+		StartAtGiver("ui.mission_tank_title", "ui.mission_tank_1");
+		Run("wait 8");
+		Assert.False(Find("StartMissionPanel").activeInHierarchy);
+		DonePlayerHealth rhino = Player.GetComponent<DonePlayerHealth>();
+		bool wasted = false;
+		rhino.OnPlayerDead += () => wasted = Get<UILabel>("WASTED").enabled;
+		At(new Vector3(22, 0, 56.5f));
+		At(new Vector3(30, 0, 56.5f));
+		for (int i = 0; i < 60 && !rhino.PlayerDead; i++)
+		{
+			Run("wait 0.5");
+			if (!rhino.PlayerDead)
+				Assert.Equal(1 - rhino.Health / rhino.fullHealth, Get<UITexture>("Blood").alpha, 3);
+		}
+		Assert.True(rhino.PlayerDead && wasted);
+		Run("wait 0.1");
+		Assert.Equal(I18n.GetString("ui.mission_failed"), Get<UILabel>("missionPassed").text);
+		Assert.Equal("Goat", Player.name);
+		Assert.DoesNotContain("Exception", log.ToString());
+		StartAtGiver("ui.mission_tank_title", "ui.mission_tank_1");
+		Assert.Equal("Rhino", Player.name);
+	}
+
 	[Fact]
 	public void J19_MissionEndOfTheLineEndingAKillsTheCrookedOfficer()
 	{
@@ -171,6 +199,9 @@ public class MoreMissionTests : GameTest
 		Run("wait 5");
 		GameObject target = Find("HaloBlue").transform.parent.gameObject;
 		Assert.Equal(500, target.GetComponent<EnemyHealth>().health);
+		// The target fights back: the goat takes a quad damage first.
+		PlayTests.Place("PICK-QuadDamage", 0);
+		Run("wait 0.02");
 		Ram(target);
 		Run("wait 2.5");
 		Assert.InRange(Reward(), 100, 249);

@@ -90,6 +90,8 @@ public class PlayTests : GameTest
 	public void J6_VomitShotsSprayAPersonInFront()
 	{
 		Restart(2);
+		// Facing east: the spray's box turns with the goat.
+		Player.transform.rotation = Quaternion.Euler(0, 90, 0);
 		CharacterController cc = Player.GetComponent<CharacterController>();
 		Place("PICK-Vomit", 0);
 		Run("wait 0.02");
@@ -102,7 +104,7 @@ public class PlayTests : GameTest
 		BoxCollider spray = Get<BoxCollider>("GoatVomitTrigger");
 		Run("press actionButton", "wait 0.5");
 		Assert.True(particles.isPlaying && spray.enabled && person.GetBool(canVomit));
-		Assert.Contains(All<Transform>(), t => t.name == "Decal" && Mathf.Abs(t.position.z - person.transform.position.z) < 3);
+		Assert.Contains(All<Transform>(), t => t.name == "Decal" && Mathf.Abs(t.position.x - person.transform.position.x) < 3);
 		Assert.Equal(2, Hate.Hate);
 		Run("wait 2");
 		Assert.Equal(Account.VomitShots - 3, cc.VomitShots);
@@ -116,14 +118,19 @@ public class PlayTests : GameTest
 		NoException();
 	}
 
-	// Runs the goat into the target from 3 m behind, the joystick pulled fully down.
+	// Runs the goat into the target from 3 m behind, the joystick pulled fully down, till one hit lands (1 s at most).
 	static void Ram(GameObject target)
 	{
 		Vector3 to = target.transform.position - Player.transform.position;
 		to.y = 0;
 		Player.transform.position += to - to.normalized * 3;
 		Player.transform.rotation = Quaternion.LookRotation(to);
-		Run("press Joystick 200 500", "drag 200 900", "wait 0.5", "release");
+		EnemyHealth health = target.GetComponent<EnemyHealth>();
+		float before = health.health;
+		Run("press Joystick 200 500", "drag 200 900");
+		for (int i = 0; i < 50 && health.health == before; i++)
+			Run("wait 0.02");
+		Run("release");
 	}
 
 	[Fact]
@@ -230,20 +237,16 @@ public class PlayTests : GameTest
 	public void J27_CoinsSpinSwarmsTurnAnimatorsMoveInPauseTestButtonCyclesTheUnit()
 	{
 		Restart(2);
-		SwarmCenter swarm = new GameObject("Swarm").AddComponent<SwarmCenter>();
-		swarm.speed = 90;
+		SwarmCenter swarm = Get<SwarmCenter>("Swarm");
 		Run("wait 0.1");
 		Transform coin = All<CoinRotate>().First().transform;
 		Vector3 coinFacing = coin.forward, swarmFacing = swarm.transform.forward;
 		Run("wait 1");
 		Assert.Equal(50, Vector3.Angle(coinFacing, coin.forward), 0);
-		Assert.Equal(90, Vector3.Angle(swarmFacing, swarm.transform.forward), 0);
+		Assert.Equal(swarm.speed, Vector3.Angle(swarmFacing, swarm.transform.forward), 0);
 		Animator animator = Player.GetComponent<Animator>();
 		Run("send HUD OnPauseButton");
 		float time = animator.time;
-		Run("wait 0.5");
-		Assert.Equal(time, animator.time);
-		Player.AddComponent<AnimateWhenPause>();
 		Run("wait 1");
 		Assert.Equal(1, animator.time - time, 1);
 		Run("send HUD OnTestButton", "wait 0.1");

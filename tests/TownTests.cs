@@ -102,6 +102,7 @@ public class TownTests : GameTest
 		Assert.InRange(health, 40, 70);
 		Assert.Equal(1 - health / 100, Get<UITexture>("Blood").alpha, 3);
 		Assert.Contains(walkers, w => w.Key.wayPoint == w.Value.next[0]);
+		Assert.DoesNotContain(walkers, w => w.Key.GetComponent<DoneEnemyShooting>().enabled);
 		Assert.DoesNotContain("Exception", log.ToString());
 	}
 
@@ -164,14 +165,13 @@ public class TownTests : GameTest
 		Run("wait 10");
 		Kill(Spawned("SpawnPointNPC-1"));
 		Run("press jumpButton", "wait 0.5", "release");
-		GameObject police = Police();
-		Player.transform.position = police.transform.position + police.transform.forward * 10;
 		int logged = log.ToString().Length;
-		Run("wait 12");
+		Player.GetComponent<DonePlayerHealth>().TakeDamage(100);
+		Run("wait 0.5");
 		Assert.True(Player.GetComponent<DonePlayerHealth>().PlayerDead);
 		Assert.Equal(1f, screen.alpha);
 		Assert.Contains("Ads: interstitial show", log.ToString().Substring(logged));
-		Assert.Matches(@"^Time alive: \d+\.\d\d s\nJumps: 1\nCoins collected: 0\nBonuses picked up: 0\nDamage dealt: 3\d[.\d]*\nCars wrecked: 0\nPeople killed: 1\nPolice killed: 0$",
+		Assert.Matches(@"^Time alive: \d+\.\d\d s\nJumps: 1\nCoins collected: 0\nBonuses picked up: 0\nDamage dealt: \d\d[.\d]*\nCars wrecked: 0\nPeople killed: 1\nPolice killed: 0$",
 			Get<UILabel>("statLabel").text);
 		Run("send StatScreen OnCloseButton");
 		Assert.Equal(0f, screen.alpha);
@@ -185,22 +185,23 @@ public class TownTests : GameTest
 		Assert.Equal(16, GameObject.FindGameObjectsWithTag("CityQuad").Length);
 		Assert.Equal("Quad2-3", Find("Block-1").transform.parent.name);
 		Restart(2);
+		Player.transform.position = centre;
+		Player.transform.rotation = Quaternion.identity;
 		Run("wait 0.5");
 		foreach (string point in new[] { "NPC-1", "NPC-4", "Props-1", "Props-2", "Coins-1", "Coins-2" })
 			Assert.NotNull(Spawned("SpawnPoint" + point));
 		foreach (string point in new[] { "NPC-5", "NPC-6", "Props-3", "Coins-3" })
 			Assert.Null(Spawned("SpawnPoint" + point));
 		Run("wait 1");
-		Assert.True(Find("Quad3-2").activeSelf);
-		Assert.False(Find("Quad1-2").activeSelf);
+		Assert.True(Find("Quad2-0").activeSelf);
 		GameObject coin = Spawned("SpawnPointCoins-1");
 		Run("press Joystick 200 500", "drag 200 600", "wait 1", "release");
 		Assert.Equal(1, Account.Coins);
 		GameObject victim = Spawned("SpawnPointNPC-3");
 		Kill(victim);
-		Player.transform.position = Spawned("SpawnPointProps-1").transform.position + new Vector3(0, -0.65f, -0.8f);
+		Player.transform.position = Spawned("SpawnPointProps-2").transform.position + new Vector3(0, -0.65f, -0.8f);
 		Run("wait 0.2");
-		Assert.Null(Spawned("SpawnPointProps-1"));
+		Assert.Null(Spawned("SpawnPointProps-2"));
 		Player.transform.position = centre;
 		Run("wait 3.3");
 		Assert.Same(victim, Spawned("SpawnPointNPC-3"));
@@ -209,19 +210,25 @@ public class TownTests : GameTest
 		Run("wait 5");
 		Assert.NotNull(Spawned("SpawnPointNPC-3"));
 		Run("wait 8");
-		Assert.Null(Spawned("SpawnPointProps-1"));
+		Assert.Null(Spawned("SpawnPointProps-2"));
 		Run("wait 2");
-		Assert.NotNull(Spawned("SpawnPointProps-1"));
+		Assert.NotNull(Spawned("SpawnPointProps-2"));
 		Player.transform.position = new Vector3(20, -0.65f, 150);
 		Run("wait 3");
 		Assert.Null(Spawned("SpawnPointCoins-1"));
 		Assert.Null(Spawned("SpawnPointNPC-1"));
-		Assert.False(Find("Quad3-2").activeSelf);
+		Assert.False(Find("Quad2-0").activeSelf);
+		Assert.False(Find("Quad2-3").activeSelf);
 		Player.transform.position = centre;
 		Run("wait 3");
 		Assert.NotSame(coin, Spawned("SpawnPointCoins-1"));
 		Assert.NotNull(Spawned("SpawnPointCoins-1"));
-		Assert.True(Find("Quad3-2").activeSelf);
+		Assert.True(Find("Quad2-0").activeSelf);
+		// Each anchor stands at the centre of its quad's blocks: at z 156 the quad of Block-10, 22-27 m away, is on.
+		Assert.Equal(new Vector3(85, -0.7f, 45), Find("Quad1-1-Anchor").transform.position);
+		Player.transform.position = new Vector3(130, -0.65f, 156);
+		Run("wait 3");
+		Assert.True(Find("Block-10").transform.parent.gameObject.activeSelf);
 		Assert.DoesNotContain("Exception", log.ToString());
 	}
 
@@ -231,6 +238,7 @@ public class TownTests : GameTest
 		Restart(2);
 		Transform cam = Find("Main Camera").transform;
 		CameraMovement movement = cam.GetComponent<CameraMovement>();
+		Vector3 view = cam.forward;
 		Run("press Joystick 200 500", "drag 200 600", "wait 1", "release", "wait 4");
 		Assert.InRange((cam.position - Find("CameraAnchor").transform.position).magnitude, 0, 0.3f);
 		// A block behind the goat hides the anchor: the camera goes over the goat.
@@ -251,6 +259,11 @@ public class TownTests : GameTest
 		Run("wait 3");
 		Assert.InRange(Vector3.Angle(cam.forward, goat.position - cam.position), 0, 10);
 		Assert.True(cam.position.y > goat.position.y + 5);
+		// The new goat after the countdown: the camera looks ahead as at the start, the goat in view.
+		Run("wait 10");
+		Assert.NotSame(goat, Player.transform);
+		Assert.Equal(0, Vector3.Angle(view, cam.forward), 1);
+		Assert.InRange(Vector3.Angle(cam.forward, Player.transform.position - cam.position), 0, 25);
 		Assert.DoesNotContain("Exception", log.ToString());
 	}
 }

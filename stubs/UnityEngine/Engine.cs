@@ -101,6 +101,8 @@ namespace UnityEngine
 			StepComponents();
 			RunCoroutines(false);
 			ProcessDestroys();
+			// What was added during the frame starts before its end-of-frame coroutines resume, as in Unity.
+			RunStarts();
 			RunCoroutines(true);
 			if (loadRequest >= 0) LoadLevel(loadRequest);
 			keys.Clear();

@@ -26,7 +26,8 @@ namespace UnityEngine
 			}
 		}
 
-		// Axis-aligned world box: the centre offset turns with the object, the extents do not, and scale is ignored.
+		// Axis-aligned world box: the centre offset turns with the object; a box's extents turn with it (the axis-aligned box
+		// around the turned box), a sphere's and a capsule's do not; scale is ignored.
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
 		internal Vector3 WorldCenter(Vector3 center) { return transform.position + transform.rotation * center; }
@@ -37,7 +38,21 @@ namespace UnityEngine
 		public Vector3 center;
 		public Vector3 size = Vector3.one;
 
-		public override Bounds bounds { get { return new Bounds(WorldCenter(center), size); } }
+		public override Bounds bounds
+		{
+			get
+			{
+				Vector3 extent = Vector3.zero;
+				for (int i = 0; i < 3; i++)
+				{
+					Vector3 edge = Vector3.zero;
+					edge[i] = size[i];
+					edge = transform.rotation * edge;
+					extent += new Vector3(Mathf.Abs(edge.x), Mathf.Abs(edge.y), Mathf.Abs(edge.z));
+				}
+				return new Bounds(WorldCenter(center), extent);
+			}
+		}
 	}
 
 	public class SphereCollider : Collider
