@@ -42,15 +42,15 @@ namespace UnityEngine
 		{
 			get
 			{
-				Vector3 extent = Vector3.zero;
+				Vector3 turned = Vector3.zero;
 				for (int i = 0; i < 3; i++)
 				{
 					Vector3 edge = Vector3.zero;
 					edge[i] = size[i];
 					edge = transform.rotation * edge;
-					extent += new Vector3(Mathf.Abs(edge.x), Mathf.Abs(edge.y), Mathf.Abs(edge.z));
+					turned += new Vector3(Mathf.Abs(edge.x), Mathf.Abs(edge.y), Mathf.Abs(edge.z));
 				}
-				return new Bounds(WorldCenter(center), extent);
+				return new Bounds(WorldCenter(center), turned);
 			}
 		}
 	}
