@@ -74,9 +74,10 @@ public static partial class Host
 		cam.AddComponent<CameraForMissions>();
 		cam.AddComponent<TweenTransform>().enabled = false;
 
-		// The town: ground, blocks split into quads, waypoints and spawn points.
+		// The town: ground, blocks split into quads, waypoints and spawn points. The ground reaches far past the town, so a body
+		// pushed on and on (the random kill's target, 500 health, rammed some 50 times) stays on it.
 		BoxCollider ground = Obj<BoxCollider>("Ground", null, new Vector3(115, -1.2f, 65));
-		ground.size = new Vector3(310, 1, 210);
+		ground.size = new Vector3(4000, 1, 4000);
 		GameObject city = Obj("City", null, Vector3.zero);
 		for (int i = 0; i < blocks.Length; i++)
 		{
@@ -306,7 +307,8 @@ public static partial class Host
 	}
 
 	// People, police and soldiers; mission extras (active = false) wait with their behaviours off until a mission turns them on.
-	// Only police and soldiers come with their shooting on: civilians walk and never fight.
+	// Only police and soldiers come with their shooting on: civilians walk and never fight. A civilian a mission arms (missions 1
+	// and 3, the random kill's target) hits for 3, a third of what police and soldiers do, so the goat can ram mission 3's four men down.
 	static GameObject Person(string name, bool soldier, float health, bool active, bool body = true)
 	{
 		GameObject go = Obj(name, null, Vector3.zero, "Enemy");
@@ -332,7 +334,7 @@ public static partial class Host
 		DoneEnemyShooting shooting = go.AddComponent<DoneEnemyShooting>();
 		shooting.range = 15;
 		shooting.interval = 1;
-		shooting.damage = 10;
+		shooting.damage = soldier ? 10 : 3;
 		DoneEnemyAnimation animation = go.AddComponent<DoneEnemyAnimation>();
 		DoneEnemySight sight = Obj<DoneEnemySight>("Sight", go.transform, new Vector3(0, 1, 0));
 		sight.fieldOfViewAngle = 110;

@@ -80,6 +80,21 @@ public abstract class GameTest : IDisposable
 		Run("send PauseScreen OnCloseButton");
 	}
 
+	// Holds the stick forward and steers at the target every other frame, 4 px of drag a degree off its heading (120 at most),
+	// until it is dead or the seconds are out.
+	protected static void Chase(GameObject target, float seconds)
+	{
+		Run("press Joystick 640 360");
+		for (float t = 0; t < seconds && target != null && target.GetComponent<EnemyHealth>().health > 0; t += 0.04f)
+		{
+			Vector3 f = Player.transform.forward, d = target.transform.position - Player.transform.position;
+			f.y = d.y = 0;
+			float error = Vector3.Angle(f, d) * Mathf.Sign(Vector3.Cross(f, d).y);
+			Run("drag " + (640 + (int)Math.Round(Mathf.Clamp(4 * error, -120, 120))) + " 480", "wait 0.02");
+		}
+		Run("release");
+	}
+
 	// A fresh level at that mission step, resumed; at step 2 the town plays at once, mission 2 waiting at its giver.
 	protected static void Restart(int missionStep)
 	{

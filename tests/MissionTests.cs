@@ -68,6 +68,16 @@ public class MissionTests : GameTest
 		Assert.True(e == null || e.GetComponent<EnemyHealth>().health <= 0);
 	}
 
+	static GameObject NearestMan()
+	{
+		GameObject nearest = null;
+		foreach (GameObject e in GameObject.FindGameObjectsWithTag("Enemy"))
+			if (e.name.StartsWith("NPC-Male-") && e.name.EndsWith("-M") && e.GetComponent<EnemyHealth>().health > 0
+				&& (nearest == null || Vector3.Distance(e.transform.position, Player.transform.position) < Vector3.Distance(nearest.transform.position, Player.transform.position)))
+				nearest = e;
+		return nearest;
+	}
+
 	static int SavedStep()
 	{
 		using (FileStream f = File.OpenRead(Application.persistentDataPath + "/savegoat.ass"))
@@ -123,7 +133,7 @@ public class MissionTests : GameTest
 		Run("wait 3");
 		Assert.True(man.GetComponentInChildren<DoneEnemySight>().playerInSight);
 		Assert.True(health.Health < 100);
-		for (int i = 0; i < 20 && !health.PlayerDead; i++)
+		for (int i = 0; i < 40 && !health.PlayerDead; i++)
 			Run("wait 1");
 		Assert.True(health.PlayerDead);
 		Assert.Equal(I18n.GetString("ui.mission_failed"), Get<UILabel>("missionPassed").text);
@@ -175,10 +185,14 @@ public class MissionTests : GameTest
 			Kill(GameObject.Find(car));
 		Run("wait 1.1");
 		Assert.Equal(I18n.GetString("ui.mission_cars_3"), Get<UILabel>("missionDialogLabel").text);
-		Run("wait 8");
-		foreach (GameObject e in GameObject.FindGameObjectsWithTag("Enemy"))
-			if (e.name.StartsWith("NPC-Male-") && e.name.EndsWith("-M"))
-				Kill(e);
+		Run("wait 7.8");
+		while (!Find("HUD").activeSelf)
+			Run("wait 0.02");
+		// The four armed men fight back: from the moment the HUD comes back the goat runs at the nearest living one, by the stick alone.
+		DonePlayerHealth health = Player.GetComponent<DonePlayerHealth>();
+		for (GameObject man = NearestMan(); man != null && !health.PlayerDead; man = NearestMan())
+			Chase(man, 20);
+		Assert.False(health.PlayerDead);
 		Run("wait 1.8");
 		Passed(75, 4, 150, 65);
 	}

@@ -21,6 +21,7 @@ public class MoreMissionTests : GameTest
 	static void At(Vector3 position)
 	{
 		Player.transform.position = position + Vector3.up * 0.3f;
+		Player.transform.rotation = Quaternion.identity;
 		Run("wait 0.5");
 	}
 
@@ -199,10 +200,11 @@ public class MoreMissionTests : GameTest
 		Run("wait 5");
 		GameObject target = Find("HaloBlue").transform.parent.gameObject;
 		Assert.Equal(500, target.GetComponent<EnemyHealth>().health);
-		// The target fights back: the goat takes a quad damage first.
-		PlayTests.Place("PICK-QuadDamage", 0);
-		Run("wait 0.02");
-		Ram(target);
+		// The goat, with no bonus, set 6 m behind the target and steered at it by the stick alone; the target stays on the ground.
+		Player.transform.position = target.transform.position - target.transform.forward * 6 + Vector3.up * 0.3f;
+		Player.transform.rotation = target.transform.rotation;
+		Chase(target, 200);
+		Assert.InRange(target.transform.position.y, -2, 0);
 		Run("wait 2.5");
 		Assert.InRange(Reward(), 100, 249);
 	}
