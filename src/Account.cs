@@ -8,6 +8,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -94,31 +95,31 @@ public static class Account
 	public static int VomitShotsUpgradeStep
 	{
 		get { return storableData.vomitShots; }
-		set { storableData.vomitShots = Mathf.Clamp(value, 0, 5); }
+		set { storableData.vomitShots = Mathf.Clamp(value, 0, MAX_UPGRADE_STEP); }
 	}
 
 	public static int JetTimeUpgradeStep
 	{
 		get { return storableData.jetTime; }
-		set { storableData.jetTime = Mathf.Clamp(value, 0, 5); }
+		set { storableData.jetTime = Mathf.Clamp(value, 0, MAX_UPGRADE_STEP); }
 	}
 
 	public static int QuadDamageTimeUpgradeStep
 	{
 		get { return storableData.quadDamageTime; }
-		set { storableData.quadDamageTime = Mathf.Clamp(value, 0, 5); }
+		set { storableData.quadDamageTime = Mathf.Clamp(value, 0, MAX_UPGRADE_STEP); }
 	}
 
 	public static int DamageUpgradeUpgradeStep
 	{
 		get { return storableData.damageUpgrade; }
-		set { storableData.damageUpgrade = Mathf.Clamp(value, 0, 5); }
+		set { storableData.damageUpgrade = Mathf.Clamp(value, 0, MAX_UPGRADE_STEP); }
 	}
 
 	public static int HPUpgradeStep
 	{
 		get { return storableData.hpUpgrade; }
-		set { storableData.hpUpgrade = Mathf.Clamp(value, 0, 5); }
+		set { storableData.hpUpgrade = Mathf.Clamp(value, 0, MAX_UPGRADE_STEP); }
 	}
 
 	public static event Action<int> OnCoinsChanged;
@@ -188,18 +189,18 @@ public static class Account
 	}
 
 	/// <summary>
-	/// Stored as the DateTime string form and read back with DateTime.Parse, both in the current
-	/// culture.
+	/// Stored as the DateTime string form and read back with DateTime.Parse, both in the invariant
+	/// culture, so a change of the device's culture reads the same date.
 	/// </summary>
 	public static DateTime LastLoginDate
 	{
 		get
 		{
-			return DateTime.Parse(storablePrefs.lastLoginDate);
+			return DateTime.Parse(storablePrefs.lastLoginDate, CultureInfo.InvariantCulture);
 		}
 		set
 		{
-			storablePrefs.lastLoginDate = value.ToString();
+			storablePrefs.lastLoginDate = value.ToString(CultureInfo.InvariantCulture);
 		}
 	}
 

@@ -22,7 +22,7 @@ public class AccountStorableData
 
 	/// <summary>
 	/// The five upgrade fields are steps, not values; Account uses them as indexes into its lookup
-	/// tables, and its setters clamp them to 0 through 5.
+	/// tables, and its setters clamp them to 0 through 4.
 	/// </summary>
 	public int vomitShots;
 	public int jetTime;
@@ -109,7 +109,7 @@ public class AccountStorablePrefs
 		{
 			// With no stored date the current time is used, so the first read of
 			// Account.LastLoginDate gives the launch moment.
-			storablePrefs.lastLoginDate = DateTime.Now.ToString();
+			storablePrefs.lastLoginDate = DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		if (PlayerPrefs.HasKey("isSettingsSet"))

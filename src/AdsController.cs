@@ -111,7 +111,6 @@ public class AdsController {
 	}
 
 	private static void HandleInterstitialOpened(object sender, EventArgs e) {
-		PrepareAllAds();
 	}
 	
 	private static void HandleAdLoaded(object sender, EventArgs e)

@@ -35,5 +35,6 @@ public class BuyCoinsScreen : MonoBehaviour
 	{
 		GameObject go = new GameObject("tab-3-Button");
 		shopScreen.SendMessage("OnTabButton", go, SendMessageOptions.DontRequireReceiver);
+		Destroy(go);
 	}
 }

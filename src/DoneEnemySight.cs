@@ -1,8 +1,9 @@
 /*
  * Sits on a child of an enemy with a trigger SphereCollider whose radius is the sight range. The
  * player is in sight while he is inside it, alive, and within half of fieldOfViewAngle of the
- * enemy's forward. Each change moves HateController.SightCount by one; losing the player, or being
- * disabled or destroyed, gives the count back.
+ * enemy's forward, checked each physics step, so the enemy's Update acts on the way it faces now.
+ * Each change moves HateController.SightCount by one; losing the player, or being disabled or
+ * destroyed, gives the count back.
  */
 using UnityEngine;
 
@@ -21,7 +22,7 @@ public class DoneEnemySight : MonoBehaviour
 		hateController = GameObject.FindGameObjectWithTag("GameController").GetComponent<HateController>();
 	}
 
-	void Update()
+	void FixedUpdate()
 	{
 		SetInSight(player != null && !player.GetComponent<DonePlayerHealth>().PlayerDead
 			&& Vector3.Angle(body.forward, player.transform.position - body.position) < fieldOfViewAngle * 0.5f);

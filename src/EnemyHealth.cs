@@ -285,7 +285,8 @@ public class EnemyHealth : MonoBehaviour
     IEnumerator SpawnCoins()
     {
         int count = 0;
-        while (count <= UnityEngine.Random.Range(1, maxCoins))
+        int coinsCount = UnityEngine.Random.Range(1, maxCoins + 1);
+        while (count < coinsCount)
         {
             var prefab = Resources.Load("Coin") as GameObject;
             var coin = Instantiate(prefab) as GameObject;

@@ -102,6 +102,11 @@ public class HUD : MonoBehaviour
 		AdsController.PrepareAllAds();
 	}
 	
+	private void OnDestroy()
+	{
+		Account.OnCoinsChanged -= this.OnCoinsChanged;
+	}
+	
 	private void Start()
 	{
 		StartCoroutine(Actions.DelayCall(() => this.ShowAds(), 5));

@@ -150,6 +150,7 @@ public class MissionBringForRevenge : Mission
 	}
 	protected override void MissionPassed()
 	{
+		Unsubscribe();
 		MissionReward(50);
 		base.MissionPassed();
 	}

@@ -22,6 +22,7 @@ public class MissionDialogs : MonoBehaviour {
 
         Vector3 pos = Camera.main.WorldToScreenPoint(objToFollow.transform.position + Vector3.up*2.5f) - new Vector3(Screen.width * 0.5f, Screen.height*0.5f,0.0f);
 		pos.x *= minHeight / (float)Screen.height;
+		pos.y *= minHeight / (float)Screen.height;
 		label.transform.localPosition = pos;
 	}
 

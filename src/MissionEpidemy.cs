@@ -69,6 +69,11 @@ public class MissionEpidemy : Mission
 		MissionFailed();
 	}
 
+	private void OnDestroy()
+	{
+		SpawnPoint.OnObjectSpawned -= OnObjectSpawned;
+	}
+
     #endregion
     
     #region Mission controlling
@@ -173,6 +178,7 @@ public class MissionEpidemy : Mission
                     targetArea.GetComponent<MissionTrigger>().SetRadius(5f);
                     break;
                 case 3:
+                    progress++;
                     PlayIntro2();
                     break;
             }

@@ -22,7 +22,7 @@ public class NotificationController
 		AndroidJavaObject context = clazz.GetStatic<AndroidJavaObject>("currentActivity");
 		
 		AndroidJavaClass clazzNotification = new AndroidJavaClass("com.example.NotificationController");
-		clazzNotification.CallStatic("showNotification", context);
+		clazzNotification.CallStatic("cancelAllNotifications", context);
 		
 		if (Debug.isDebugBuild)
 		{

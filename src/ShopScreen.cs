@@ -39,7 +39,9 @@ public class ShopScreen : MonoBehaviour {
 		UpdatePremiumButtons();
 		
 		//Tab-1
-		OnTabButton(new GameObject("tab-1-Button"));
+		GameObject tab = new GameObject("tab-1-Button");
+		OnTabButton(tab);
+		Destroy(tab);
 	}
 
 	

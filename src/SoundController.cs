@@ -115,7 +115,7 @@ public class SoundController : MonoBehaviour
 	
 	public void PlayJet()
 	{
-		if (Account.IsSfxEnabled && !jetSource.isPlaying)
+		if (Account.IsSfxEnabled && (!jetSource.isPlaying || jetSource.volume < DEFAULT_VOLUME))
 		{
 			StopAllCoroutines();
 			jetSource.volume = DEFAULT_VOLUME;

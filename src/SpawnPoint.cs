@@ -51,7 +51,7 @@ public class SpawnPoint : MonoBehaviour
 			}
 		} else
 		{
-			currentSpawnDelay -= Time.fixedDeltaTime;
+			currentSpawnDelay -= Time.deltaTime;
 		}
 
 		if (canUnspawn)

@@ -28,6 +28,11 @@ public class StatScreen : MonoBehaviour
 		statLabel = GameObject.Find("statLabel").GetComponent<UILabel>();
 	}
 	
+	void OnDestroy()
+	{
+		EnemyHealth.OnEnemyOfTypeDead -= OnEnemyOfTypeDead;
+	}
+	
 	void PlayerSpawned()
 	{
 		characterController = GameObject.FindGameObjectWithTag("Player").GetComponent<CharacterController>();

@@ -39,6 +39,7 @@ public abstract class GameTest : IDisposable
 		Account.MissionStep = Account.DEFAULT_MISSION_STEP;
 		I18n.LoadText();
 		UnityEngine.Random.seed = 1;
+		Screen.SetResolution(1280, 720, true);
 		Console.SetOut(log);
 		Host.Start();
 	}

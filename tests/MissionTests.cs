@@ -112,6 +112,13 @@ public class MissionTests : GameTest
 		At(210, 16);
 		Run("wait 1");
 		Assert.Equal(I18n.GetString("ui.mission_first_4"), Get<UILabel>("missionDialogLabel").text);
+		// On a 1080-pixel screen the line stands over the man in the UI's 720 units, both ways.
+		Screen.SetResolution(1920, 1080, true);
+		Run("wait 0.02");
+		Vector3 over = Camera.main.WorldToScreenPoint(man.transform.position + Vector3.up * 2.5f) - new Vector3(960, 540, 0);
+		Vector3 at = Find("missionDialogLabel").transform.localPosition;
+		Assert.Equal(new Vector2(over.x, over.y) * (720f / 1080), new Vector2(at.x, at.y));
+		Screen.SetResolution(1280, 720, true);
 		Run("wait 4");
 		Kill(man);
 		At(224.5f, 36);
@@ -170,6 +177,12 @@ public class MissionTests : GameTest
 		At(135, -9);
 		Run("wait 17.8");
 		Passed(50, 3, 98, -2);
+		// The goat dies once mission 2 has passed: mission 3, now offered, is not failed.
+		Mission next = Get<Mission>("GameController");
+		Player.GetComponent<DonePlayerHealth>().TakeDamage(1000);
+		Run("wait 0.1");
+		Assert.Same(next, Get<Mission>("GameController"));
+		Assert.DoesNotContain("passed=False", log.ToString());
 	}
 
 	[Fact]

@@ -104,10 +104,29 @@ public class MoreMissionTests : GameTest
 		At(new Vector3(208, 0, 30));
 		Run("wait 0.5");
 		Assert.Equal(I18n.GetString("ui.mission_epidemy_3"), Dialog());
-		Run("wait 4.5");
+		// Out of the area and back during the closing: it is not played again, so the goat is not placed again.
+		At(new Vector3(200, 0, 40));
+		At(new Vector3(207, 0, 30));
+		Run("wait 0.5");
+		Assert.Equal(new Vector2(207, 30), new Vector2(Player.transform.position.x, Player.transform.position.z));
+		Run("wait 3");
 		Assert.Equal(100, Reward());
 		Assert.Equal(100, Account.Coins);
 		Assert.Equal(new Vector3(130, -0.3f, 25), Passed("MissionEpidemy", 7).transform.position);
+	}
+
+	// The level reloaded by a change of language while mission 6 runs: the people of the new level are well.
+	[Fact]
+	public void J19_MissionEpidemyEndsWithTheLevelItRunsIn()
+	{
+		Restart(6);
+		StartAtGiver("ui.mission_epidemy_title", "ui.mission_epidemy_1");
+		Run("wait 8", "send HUD OnPauseButton", "send PauseScreen OnSettingsButton", "send SettingsScreen OnLangRight", "send SettingsScreen OnCloseButton");
+		Resume();
+		Run("wait 2");
+		Assert.NotEmpty(GameObject.FindGameObjectsWithTag("Enemy"));
+		foreach (GameObject e in GameObject.FindGameObjectsWithTag("Enemy"))
+			Assert.False(e.GetComponent<Animator>().GetBool(Animator.StringToHash("CanVomit")));
 	}
 
 	[Fact]

@@ -1,4 +1,6 @@
 // J14 settings, J24 texts.
+using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -69,6 +71,9 @@ public class SettingsTests : GameTest
 		Assert.True(Find("PauseScreen").activeSelf);
 		Assert.Equal("монет", Get<UILabel>("coinsCaption").text);
 		Assert.Equal("ПОТРАЧЕНО", Get<UILabel>("WASTED").text);
+		// The HUD of the reloaded level is the only one left listening to the coins.
+		Delegate coins = (Delegate)typeof(Account).GetField("OnCoinsChanged", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		Assert.Same(Get<HUD>("HUD"), Assert.Single(coins.GetInvocationList()).Target);
 		Run("send PauseScreen OnSettingsButton");
 		Assert.Equal("Среднее качество", Get<UILabel>("qualityLabel").text);
 		Assert.Equal("Музыка: вкл", Get<UILabel>("musicLabel").text);

@@ -1,7 +1,9 @@
 // J1 start, J2 pause and resume, J3 daily login reward, J13 share, J26 ads.
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
+using GoogleMobileAds.Api;
 using UnityEngine;
 using Xunit;
 
@@ -136,8 +138,12 @@ public class StartTests : GameTest
 		Resume();
 		Run("wait 4.9");
 		Assert.Equal(0, Shown());
+		// The interstitial shown is left on screen till it closes.
+		bool closed = false;
+		((InterstitialAd)typeof(AdsController).GetField("interstitial", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).AdClosed += (sender, e) => closed = true;
 		Run("wait 0.2");
 		Assert.Equal(1, Shown());
+		Assert.True(closed);
 		Account.IsAdsEnabled = false;
 		Host.Start();
 		Resume();

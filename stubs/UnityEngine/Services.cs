@@ -128,8 +128,12 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		public static int width { get { return 1280; } }
-		public static int height { get { return 720; } }
+		static int w = 1280, h = 720;
+
+		public static int width { get { return w; } }
+		public static int height { get { return h; } }
+
+		public static void SetResolution(int width, int height, bool fullscreen) { w = width; h = height; }
 	}
 
 	public static class QualitySettings
