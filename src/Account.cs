@@ -110,7 +110,7 @@ public static class Account
 		set { storableData.quadDamageTime = Mathf.Clamp(value, 0, MAX_UPGRADE_STEP); }
 	}
 
-	public static int DamageUpgradeUpgradeStep
+	public static int DamageUpgradeStep
 	{
 		get { return storableData.damageUpgrade; }
 		set { storableData.damageUpgrade = Mathf.Clamp(value, 0, MAX_UPGRADE_STEP); }

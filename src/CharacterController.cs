@@ -139,10 +139,10 @@ public class CharacterController : MonoBehaviour
                 {
                     // Falling adds ten times the fall speed to cancel it, so velocity.y = -3 adds
                     // 30; rising or hovering adds only 2.
-                    float forceMultipler = cachedRigidbody.velocity.y < 0
+                    float forceMultiplier = cachedRigidbody.velocity.y < 0
                                                ? Mathf.Abs(cachedRigidbody.velocity.y)*10
                                                : 2;
-                    cachedRigidbody.AddForce(Vector3.up * (jetForce + forceMultipler), ForceMode.Force);
+                    cachedRigidbody.AddForce(Vector3.up * (jetForce + forceMultiplier), ForceMode.Force);
                 }
                 UpdateJetTime();
                 TurnJetParticles(true);
@@ -282,7 +282,7 @@ public class CharacterController : MonoBehaviour
         PlayAnimalSound();
     }
 
-    void OnDamageDone(float obj)
+    void OnDamageDone(float damage)
     {
         PlayAnimalSound();
     }

@@ -16,7 +16,7 @@ public class EnemyHealth : MonoBehaviour
     /// <summary>
     /// Set true when this enemy's health reaches zero, then passed to the animator's dead flag.
     /// </summary>
-    private bool playerDead;						// Whether the player is dead.
+    private bool isDead;
     private DoneHashIDs hash;
 
     private HateController hateController;
@@ -129,7 +129,7 @@ public class EnemyHealth : MonoBehaviour
         if (health <= 0)
         {
             DeathSound();
-            playerDead = true;
+            isDead = true;
             var unspawn = GetComponentInChildren<Unspawn>();
             if (unspawn != null)
             {
@@ -201,7 +201,7 @@ public class EnemyHealth : MonoBehaviour
     public void TakeVomit()
     {
         // Cars ignore vomit.
-        if ((enemyType == EnemyType.civilian || enemyType == EnemyType.soldier))
+        if (enemyType == EnemyType.civilian || enemyType == EnemyType.soldier)
         {
             AddHatePunch();
             StartCoroutine(AnimateVomit());
@@ -232,7 +232,7 @@ public class EnemyHealth : MonoBehaviour
             // lying down.
             GetComponent<CapsuleCollider>().direction = 2;
             GetComponent<CapsuleCollider>().center = new Vector3(0, 1.5f, -0.5f);
-            anim.SetBool(hash.deadBool, playerDead);
+            anim.SetBool(hash.deadBool, isDead);
         }
     }
 

@@ -131,14 +131,14 @@ public class HUD : MonoBehaviour
 		this.screenBlood.alpha = 0;
 	}
 	
-	private void OnCoinsChanged(int obj)
+	private void OnCoinsChanged(int value)
 	{
-		this.coins.text = obj.ToString();
+		this.coins.text = value.ToString();
 	}
 	
-	private void OnHateValueChanged(float obj)
+	private void OnHateValueChanged(float value)
 	{
-		float progress = obj / 100;
+		float progress = value / 100;
 		if (progress > 0.01f) {
 			this.hateMeter.value = progress;
 			this.hateMeter.gameObject.SetActive(true);

@@ -70,9 +70,9 @@ public class Mission : MonoBehaviour
 		FlurryController.Instance().LogEndMission(GetType().Name, false);
 	}
 	
-	private static void LockStatScreen(float LOCK_TIME)
+	private static void LockStatScreen(float lockTime)
 	{
-		GameObject.Find("StatScreen").GetComponent<StatScreen>().LockTime = LOCK_TIME;
+		GameObject.Find("StatScreen").GetComponent<StatScreen>().LockTime = lockTime;
 	}
 	
 	protected void HideHud(float duration, bool fadeScreen = true)

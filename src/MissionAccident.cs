@@ -72,10 +72,10 @@ public class MissionAccident : Mission {
 
 		StartCoroutine(Actions.DelayCall(() => {
 			car.rigidbody.AddForce(car.transform.forward * 100000.0f, ForceMode.Impulse);
-			Rigidbody binding_ = character.AddComponent<Rigidbody>(); 
-			binding_.mass = 500.0f;
-			binding_.drag = 1.0f;
-			binding_.freezeRotation = true;
+			Rigidbody body = character.AddComponent<Rigidbody>(); 
+			body.mass = 500.0f;
+			body.drag = 1.0f;
+			body.freezeRotation = true;
 			 CapsuleCollider col = character.AddComponent<CapsuleCollider>(); 
 			col.height = 2.0f;
 			col.center = Vector3.up;

@@ -95,11 +95,11 @@ public class MissionDoubleCoins : Mission
         }, introDelay));
     }
 
-    private void OnCoinsChanged(int obj)
+    private void OnCoinsChanged(int delta)
     {
-        if (obj > 0)
+        if (delta > 0)
         {
-            coinsCollected += obj;
+            coinsCollected += delta;
         }
     }
 

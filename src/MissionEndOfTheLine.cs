@@ -133,7 +133,7 @@ public class MissionEndOfTheLine : Mission
         }
     }
 
-    private void OnPlayerAttackedEvil(float obj)
+    private void OnPlayerAttackedEvil(float hate)
     {
         hateController.OnHateValueChanged -= OnPlayerAttackedEvil;
         Destroy(targetArea);
@@ -142,7 +142,7 @@ public class MissionEndOfTheLine : Mission
         missionDialogs.ShowText(characterEvil, I18n.GetString("ui.mission_endoftheline_threat"), 0, 3f);
     }
 
-    private void OnPlayerAttackedGood(float obj)
+    private void OnPlayerAttackedGood(float hate)
     {
         missionDialogs.ShowText(character, I18n.GetString("ui.mission_endoftheline_threat"), 0, 3f);
         hateController.OnHateValueChanged -= OnPlayerAttackedGood;
@@ -250,7 +250,7 @@ public class MissionEndOfTheLine : Mission
         var goLabel = GameObject.Find("creditsLabel");
         var creditsLabel = goLabel.GetComponent<UILabel>();
         creditsLabel.enabled = true;
-        var t = goLabel.GetComponent<TweenPosition>() as TweenPosition;
+        var t = goLabel.GetComponent<TweenPosition>();
         t.duration = sceneDuration;
         t.from = goLabel.transform.localPosition + new Vector3(0, -Screen.height /2 + creditsLabel.height/-2f, 0);
         t.to = goLabel.transform.localPosition + new Vector3(0, Screen.height/2 + creditsLabel.height/2f, 0);

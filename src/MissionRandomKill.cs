@@ -68,12 +68,12 @@ public class MissionRandomKill : Mission {
 		cameraMovement = camera_.GetComponent<CameraMovement>();
 		cameraForMissions = camera_.GetComponent<CameraForMissions>();
 
-		int i = UnityEngine.Random.Range (0, npc.Length);
-		int j = UnityEngine.Random.Range (0, startPosRot.Length);
+		int randNpc = UnityEngine.Random.Range (0, npc.Length);
+		int randPos = UnityEngine.Random.Range (0, startPosRot.Length);
 
-		character = Instantiate (Resources.Load(npc[i], typeof(GameObject)), 
-				startPosRot[j].Key, 
-				Quaternion.Euler(startPosRot[j].Value)) as GameObject;
+		character = Instantiate (Resources.Load(npc[randNpc], typeof(GameObject)), 
+				startPosRot[randPos].Key, 
+				Quaternion.Euler(startPosRot[randPos].Value)) as GameObject;
 		character.AddComponent<MissionGiver>().canGiveMission = true;
 		character.tag = "MissionStart";
 		PrepareNPC (character, false);
@@ -84,8 +84,8 @@ public class MissionRandomKill : Mission {
 		missionTrigger.radius = 1f;
 		missionTrigger.isTrigger = true;
 
-		camAnch1 = Instantiate (Resources.Load ("Missions/MissionRandomKill/CameraAnchor-" + j + "-a", typeof(GameObject))) as GameObject;
-		camAnch2 = Instantiate (Resources.Load ("Missions/MissionRandomKill/CameraAnchor-" + j + "-b", typeof(GameObject))) as GameObject;
+		camAnch1 = Instantiate (Resources.Load ("Missions/MissionRandomKill/CameraAnchor-" + randPos + "-a", typeof(GameObject))) as GameObject;
+		camAnch2 = Instantiate (Resources.Load ("Missions/MissionRandomKill/CameraAnchor-" + randPos + "-b", typeof(GameObject))) as GameObject;
 
 		missionDialogs = GameObject.Find("missionDialogLabel").GetComponent<MissionDialogs>();
 		missionCompass = GameObject.Find("compassArrow").GetComponent<MissionCompass>();
@@ -102,9 +102,9 @@ public class MissionRandomKill : Mission {
 		LockNPCSpawn(true);
 		base.OnMissionStarted ();
 		player = GameObject.FindGameObjectWithTag("Player");
-		float f = 5.5f;
-		HideHud (f, true);
-		cameraMovement.DelayCameraFollow (f);
+		float duration = 5.5f;
+		HideHud (duration, true);
+		cameraMovement.DelayCameraFollow (duration);
 		player.GetComponent<CharacterController>().GetHitTrigger().SendMessage("OnTriggerExit", character.GetComponent<SphereCollider>());
 		character.GetComponent<MissionGiver>().canGiveMission = false;
 		SetHate (0);
@@ -124,11 +124,11 @@ public class MissionRandomKill : Mission {
 	}
 
 	void Instantiations() {
-		int i = UnityEngine.Random.Range (0, npc.Length);
-		int j = UnityEngine.Random.Range (0, targetPosRot.Length);
+		int randNpc = UnityEngine.Random.Range (0, npc.Length);
+		int randPos = UnityEngine.Random.Range (0, targetPosRot.Length);
 
-		enemy = Instantiate (Resources.Load(npc[i], typeof(GameObject)), 
-				targetPosRot[j].Key, Quaternion.Euler(targetPosRot[j].Value)) as GameObject;
+		enemy = Instantiate (Resources.Load(npc[randNpc], typeof(GameObject)), 
+				targetPosRot[randPos].Key, Quaternion.Euler(targetPosRot[randPos].Value)) as GameObject;
 		enemy.GetComponent<EnemyHealth>().OnEnemyDead += OnEnemyDead;
 		enemy.GetComponent<EnemyHealth>().fullHealth = 500;
 		enemy.GetComponent<EnemyHealth>().health = 500;
@@ -191,10 +191,10 @@ public class MissionRandomKill : Mission {
 		LockNPCSpawn(false);
 		SetHate (0);
 		Unsubscribe ();
-		float d = 3;
-		DestroyAll (d);
+		float destroyDelay = 3;
+		DestroyAll (destroyDelay);
 
-		MissionReward ((int) UnityEngine.Random.Range (100, 250));
+		MissionReward (UnityEngine.Random.Range (100, 250));
 		base.MissionPassed ();
 	}
 

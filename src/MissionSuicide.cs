@@ -50,9 +50,9 @@ public class MissionSuicide : Mission {
 	public override void OnMissionStarted() {
 		base.OnMissionStarted ();
 		player = GameObject.FindGameObjectWithTag("Player");
-		float f = 15.8f;
-		HideHud (f, true);
-		cameraMovement.DelayCameraFollow (f);
+		float duration = 15.8f;
+		HideHud (duration, true);
+		cameraMovement.DelayCameraFollow (duration);
 		character.GetComponent<MissionGiver>().canGiveMission = false;
 		SetHate (0);
 
@@ -103,9 +103,9 @@ public class MissionSuicide : Mission {
 		player.rigidbody.velocity = Vector3.zero;
 		SetHate (0);
 		PlacePlayer (new Vector3 (128.5f, 11, 13), Quaternion.Euler(0, 0, 0));
-		float d = 6f;
-		HideHud (d, true);
-		cameraMovement.DelayCameraFollow (d);
+		float duration = 6f;
+		HideHud (duration, true);
+		cameraMovement.DelayCameraFollow (duration);
 
 		cameraForMissions.MoveCamera(camAnchors[3].transform, camAnchors[3].transform, 0.5f, 4);
 		targetNPC.transform.rotation = Quaternion.Euler(new Vector3(0, 180, 0));
@@ -129,7 +129,7 @@ public class MissionSuicide : Mission {
 		StartCoroutine (Actions.DelayCall (delegate{
 			player.GetComponent<CharacterController>().enabled = true;
 			MissionPassed ();
-		}, d));
+		}, duration));
 	}
 
 	protected override void MissionFailed() {
@@ -141,8 +141,8 @@ public class MissionSuicide : Mission {
 	protected override void MissionPassed() {
 		SetHate (0);
 		Unsubscribe ();
-		float d = 5f;
-		DestroyAll (d);
+		float destroyDelay = 5f;
+		DestroyAll (destroyDelay);
 		MissionReward (50);
 		base.MissionPassed ();
 	}

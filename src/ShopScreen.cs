@@ -84,13 +84,13 @@ public class ShopScreen : MonoBehaviour {
 			int index = int.Parse(button.name);
 			if (index == Account.PlayerIndex)
 			{
-				(button.transform.FindChild("icon").GetComponent<UITexture>()).enabled = false;
+				button.transform.FindChild("icon").GetComponent<UITexture>().enabled = false;
 				SetButtonText(button, "[0000ff]" + I18n.GetString("ui.shop.active"));
 			} else if (Account.UnlockedUnits.Contains(index)) {
-				(button.transform.FindChild("icon").GetComponent<UITexture>()).enabled = false;
+				button.transform.FindChild("icon").GetComponent<UITexture>().enabled = false;
 				SetButtonText(button, "[00ff00]" + I18n.GetString("ui.shop.select"));
 			} else {
-				(button.transform.FindChild("icon").GetComponent<UITexture>()).enabled = true;
+				button.transform.FindChild("icon").GetComponent<UITexture>().enabled = true;
 				SetButtonText(button, (Account.Coins >= Account.pricesForCharacters[index] ? string.Empty : "[ff0000]") + Account.pricesForCharacters[index]);
 			}
 		}
@@ -105,27 +105,27 @@ public class ShopScreen : MonoBehaviour {
 			{
 				case 0:
 					SetButtonText(button, (Account.JetTimeUpgradeStep < 4) ? ((Account.pricesForUpgrades[Account.JetTimeUpgradeStep] > Account.Coins ? "[ff0000]" : string.Empty) + Account.pricesForUpgrades[Account.JetTimeUpgradeStep]) : I18n.GetString("ui.shop.maxupgrade"));
-					(button.transform.FindChild("icon").GetComponent<UITexture>()).enabled = (Account.JetTimeUpgradeStep < 4);
+					button.transform.FindChild("icon").GetComponent<UITexture>().enabled = (Account.JetTimeUpgradeStep < 4);
 				break;
 					
 				case 1:
 					SetButtonText(button, (Account.QuadDamageTimeUpgradeStep < 4) ? ((Account.pricesForUpgrades[Account.QuadDamageTimeUpgradeStep] > Account.Coins ? "[ff0000]" : string.Empty) + Account.pricesForUpgrades[Account.QuadDamageTimeUpgradeStep]) : I18n.GetString("ui.shop.maxupgrade"));
-					(button.transform.FindChild("icon").GetComponent<UITexture>()).enabled = (Account.QuadDamageTimeUpgradeStep < 4);
+					button.transform.FindChild("icon").GetComponent<UITexture>().enabled = (Account.QuadDamageTimeUpgradeStep < 4);
 				break;
 					
 				case 2:
 					SetButtonText(button, (Account.VomitShotsUpgradeStep < 4) ? ((Account.pricesForUpgrades[Account.VomitShotsUpgradeStep] > Account.Coins ? "[ff0000]" : string.Empty) + Account.pricesForUpgrades[Account.VomitShotsUpgradeStep]) : I18n.GetString("ui.shop.maxupgrade"));
-					(button.transform.FindChild("icon").GetComponent<UITexture>()).enabled = (Account.VomitShotsUpgradeStep < 4);
+					button.transform.FindChild("icon").GetComponent<UITexture>().enabled = (Account.VomitShotsUpgradeStep < 4);
 				break;
 					
 				case 3:
 					SetButtonText(button, (Account.HPUpgradeStep < 4) ? ((Account.pricesForUpgrades[Account.HPUpgradeStep] > Account.Coins ? "[ff0000]" : string.Empty) + Account.pricesForUpgrades[Account.HPUpgradeStep]) : I18n.GetString("ui.shop.maxupgrade"));
-					(button.transform.FindChild("icon").GetComponent<UITexture>()).enabled = (Account.HPUpgradeStep < 4);
+					button.transform.FindChild("icon").GetComponent<UITexture>().enabled = (Account.HPUpgradeStep < 4);
 				break;
 					
 				case 4:
-					SetButtonText(button, (Account.DamageUpgradeUpgradeStep < 4) ? ((Account.pricesForUpgrades[Account.DamageUpgradeUpgradeStep] > Account.Coins ? "[ff0000]" : string.Empty) + Account.pricesForUpgrades[Account.DamageUpgradeUpgradeStep]) : I18n.GetString("ui.shop.maxupgrade"));
-					(button.transform.FindChild("icon").GetComponent<UITexture>()).enabled = (Account.DamageUpgradeUpgradeStep < 4);
+					SetButtonText(button, (Account.DamageUpgradeStep < 4) ? ((Account.pricesForUpgrades[Account.DamageUpgradeStep] > Account.Coins ? "[ff0000]" : string.Empty) + Account.pricesForUpgrades[Account.DamageUpgradeStep]) : I18n.GetString("ui.shop.maxupgrade"));
+					button.transform.FindChild("icon").GetComponent<UITexture>().enabled = (Account.DamageUpgradeStep < 4);
 				break;
 				
 				default:
@@ -155,7 +155,7 @@ public class ShopScreen : MonoBehaviour {
 				break;
 				
 			case 4:
-				progBar.value = Account.DamageUpgradeUpgradeStep / 4f;
+				progBar.value = Account.DamageUpgradeStep / 4f;
 				break;
 			default:
 				break;
@@ -312,16 +312,16 @@ public class ShopScreen : MonoBehaviour {
 			break;
 			
 			case 4:
-				if (Account.DamageUpgradeUpgradeStep < 4)
+				if (Account.DamageUpgradeStep < 4)
 				{
-					price = Account.pricesForUpgrades[Account.DamageUpgradeUpgradeStep];
+					price = Account.pricesForUpgrades[Account.DamageUpgradeStep];
 					if (price <= Account.Coins)
 					{
 						Account.Coins -= price;
-						Account.DamageUpgradeUpgradeStep++;
+						Account.DamageUpgradeStep++;
 						Account.Save();
 						
-						FlurryController.Instance().LogUpgradeBought(index, Account.DamageUpgradeUpgradeStep);
+						FlurryController.Instance().LogUpgradeBought(index, Account.DamageUpgradeStep);
 					} else
 					{
 						buyCoinsScreen.SetActive(true);

@@ -130,11 +130,11 @@ public class SpawnPoint : MonoBehaviour
 	
 	private void UpdateProbability()
 	{
-		float j = 0;
+		float probabilitySum = 0;
 		for(int i=0; i < spawnObjects.Length; i++)
 		{
-			j += spawnObjects[i].spawnProbability.Evaluate(hateController.GetHateNormalized());
-			currentSpawnProbability[i] = j;
+			probabilitySum += spawnObjects[i].spawnProbability.Evaluate(hateController.GetHateNormalized());
+			currentSpawnProbability[i] = probabilitySum;
 		}
 	}
 

@@ -66,9 +66,9 @@ public class StatScreen : MonoBehaviour
 		damageDone += value;
 	}
 	
-	void OnEnemyOfTypeDead (EnemyHealth.EnemyType obj)
+	void OnEnemyOfTypeDead (EnemyHealth.EnemyType type)
 	{
-		switch(obj)
+		switch(type)
 		{
 		case EnemyHealth.EnemyType.civilian:
 			killedPeople++;
@@ -132,20 +132,20 @@ public class StatScreen : MonoBehaviour
 	{
 		StatScreen statScreen = GameObject.Find("StatScreen").GetComponent<StatScreen>();
 		
-		string sStr = string.Empty;
-		int aKillCount = statScreen.killedPolice + statScreen.killedPeople;
-		if (aKillCount > 0)
+		string result = string.Empty;
+		int killCount = statScreen.killedPolice + statScreen.killedPeople;
+		if (killCount > 0)
 		{
-			sStr = string.Format(I18n.GetString("Goat killed {0} peoples"), aKillCount);
+			result = string.Format(I18n.GetString("Goat killed {0} peoples"), killCount);
 			if (statScreen.destroyedCars > 0)
 			{
-				sStr += string.Format(I18n.GetString(" and wrecked {0} cars! "), statScreen.destroyedCars);
-			} else sStr += "! ";
+				result += string.Format(I18n.GetString(" and wrecked {0} cars! "), statScreen.destroyedCars);
+			} else result += "! ";
 		} else if (statScreen.destroyedCars > 0)
 		{
-			sStr += string.Format(I18n.GetString("Goat wrecked {0} cars! "), statScreen.destroyedCars);
+			result += string.Format(I18n.GetString("Goat wrecked {0} cars! "), statScreen.destroyedCars);
 		}
-		return sStr;
+		return result;
 	}
 	
 	#region Social stuff

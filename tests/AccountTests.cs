@@ -51,12 +51,12 @@ public class AccountTests : GameTest
 			Account.QuadDamageTimeUpgradeStep = (s + 1) % 5;
 			Account.VomitShotsUpgradeStep = (s + 2) % 5;
 			Account.HPUpgradeStep = (s + 3) % 5;
-			Account.DamageUpgradeUpgradeStep = (s + 4) % 5;
+			Account.DamageUpgradeStep = (s + 4) % 5;
 			Assert.Equal(new[] { tables[0, s], tables[1, (s + 1) % 5], tables[2, (s + 2) % 5], tables[3, (s + 3) % 5], tables[4, (s + 4) % 5] },
 				new[] { Account.JetTime, Account.QuadDamageTime, Account.VomitShots, Account.HPUpgrade, Account.DamageUpgrade });
 		}
 		Account.JetTimeUpgradeStep = Account.QuadDamageTimeUpgradeStep = Account.VomitShotsUpgradeStep = Account.MAX_UPGRADE_STEP + 1;
-		Account.HPUpgradeStep = Account.DamageUpgradeUpgradeStep = Account.MAX_UPGRADE_STEP + 1;
+		Account.HPUpgradeStep = Account.DamageUpgradeStep = Account.MAX_UPGRADE_STEP + 1;
 		Assert.Equal(new[] { 30, 120, 20, 0.5f, 0.5f }, new[] { Account.JetTime, Account.QuadDamageTime, Account.VomitShots, Account.HPUpgrade, Account.DamageUpgrade });
 	}
 

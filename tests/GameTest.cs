@@ -29,7 +29,7 @@ public abstract class GameTest : IDisposable
 		Account.PlayerIndex = 0;
 		Account.UnlockedUnits = new List<int> { 0 };
 		Account.JetTimeUpgradeStep = Account.QuadDamageTimeUpgradeStep = Account.VomitShotsUpgradeStep = 0;
-		Account.HPUpgradeStep = Account.DamageUpgradeUpgradeStep = 0;
+		Account.HPUpgradeStep = Account.DamageUpgradeStep = 0;
 		Account.Language = I18n.Language.eng;
 		Account.GraphicQuality = SettingsController.GraphicQuality.medium;
 		Account.IsSettingsSet = settingsSet;

@@ -10,7 +10,7 @@ public class HitTests : GameTest
 	[InlineData(4, true, 900, 60)]
 	public void RammingDamagesBySpeedUpgradeAndQuadDamage(int upgradeStep, bool quad, int dragY, float damage)
 	{
-		Account.DamageUpgradeUpgradeStep = upgradeStep;
+		Account.DamageUpgradeStep = upgradeStep;
 		Restart(2);
 		if (quad)
 			PlayTests.Place("PICK-QuadDamage", 0);
