@@ -5,8 +5,6 @@ using GoogleMobileAds.Api;
 public class AdsController {
 	private static BannerView bannerView;
 	private static InterstitialAd interstitial;
-
-	private static Action ba;
 	
 	private static void PrepareInterstitial() {
 		#if UNITY_ANDROID

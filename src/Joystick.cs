@@ -73,15 +73,13 @@ public class Joystick : MonoBehaviour
 			touchIndex = UICamera.currentTouchID;
 			joystickImage.SetActive(true);
 			joystickBG.SetActive(true);
-			Transform t = joystickBG.transform;
 			var screenDir = UICamera.currentTouch.pos;
 			var center = new Vector2(Screen.width * 0.5f, Screen.height * 0.5f);
 			var dir = (screenDir - center) * (minHeight / Screen.height);
 
 			initialPos = new Vector3(dir.x, dir.y);
-			Vector3 pos = initialPos;
-			joystickImage.transform.localPosition = pos;
-			t.localPosition = pos;
+			joystickImage.transform.localPosition = initialPos;
+			joystickBG.transform.localPosition = initialPos;
 		}
 		else
 		{
@@ -100,7 +98,7 @@ public class Joystick : MonoBehaviour
 			return Vector2.zero;
 		// Returns a vector of length 0 to 1 that points from the knob back to the press point, so
 		// dragging right gives a negative x.
-		return Vector2.ClampMagnitude((Vector2)(initialPos - joystickImage.transform.localPosition), maxDist) / maxDist;
+		return Vector2.ClampMagnitude(initialPos - joystickImage.transform.localPosition, maxDist) / maxDist;
 	}
 
 	/// <summary>

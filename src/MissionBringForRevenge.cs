@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 public class MissionBringForRevenge : Mission
@@ -24,8 +23,8 @@ public class MissionBringForRevenge : Mission
 		cameraForMissions = camera_.GetComponent<CameraForMissions>();
 		character = Instantiate(Resources.Load("Missions/MissionBringForRevenge/NPC-Police-3-M", typeof(GameObject)), new Vector3(135f, -0.63f, -7.5f), Quaternion.Euler(new Vector3(0f, 180f, 0f))) as GameObject;
 		character.AddComponent<MissionGiver>().canGiveMission = true;
-		camAnch1 = (Instantiate(Resources.Load("Missions/MissionBringForRevenge/CameraAnchor-1", typeof(GameObject))) as GameObject);
-		camAnch2 = (Instantiate(Resources.Load("Missions/MissionBringForRevenge/CameraAnchor-2", typeof(GameObject))) as GameObject);
+		camAnch1 = Instantiate(Resources.Load("Missions/MissionBringForRevenge/CameraAnchor-1", typeof(GameObject))) as GameObject;
+		camAnch2 = Instantiate(Resources.Load("Missions/MissionBringForRevenge/CameraAnchor-2", typeof(GameObject))) as GameObject;
 		missionDialogs = GameObject.Find("missionDialogLabel").GetComponent<MissionDialogs>();
 		missionCompass = GameObject.Find("compassArrow").GetComponent<MissionCompass>();
 		missionCompass.SetPlayer(player.transform);
@@ -39,9 +38,9 @@ public class MissionBringForRevenge : Mission
 	{
 		base.OnMissionStarted();
 		player = GameObject.FindGameObjectWithTag("Player");
-		float num = 14.5f;
-		HideHud(num, true);
-		cameraMovement.DelayCameraFollow(num);
+		float duration = 14.5f;
+		HideHud(duration, true);
+		cameraMovement.DelayCameraFollow(duration);
 		character.GetComponent<MissionGiver>().canGiveMission = false;
 		SetHate(0f);
 		ShowMissionTitle(I18n.GetString("ui.mission_revenge_title"));
@@ -59,10 +58,10 @@ public class MissionBringForRevenge : Mission
 	}
 	private void Instantiations()
 	{
-		pickVomit = (Instantiate(Resources.Load("PICK-Vomit", typeof(GameObject)), new Vector3(138f, -1f, -8f), Quaternion.Euler(new Vector3(0f, 180f, 0f))) as GameObject);
-		enemy = (Instantiate(Resources.Load("Missions/MissionBringForRevenge/NPC-Male-1-M", typeof(GameObject)), new Vector3(116f, -0.3f, 67f), Quaternion.Euler(new Vector3(0f, 180f, 0f))) as GameObject);
+		pickVomit = Instantiate(Resources.Load("PICK-Vomit", typeof(GameObject)), new Vector3(138f, -1f, -8f), Quaternion.Euler(new Vector3(0f, 180f, 0f))) as GameObject;
+		enemy = Instantiate(Resources.Load("Missions/MissionBringForRevenge/NPC-Male-1-M", typeof(GameObject)), new Vector3(116f, -0.3f, 67f), Quaternion.Euler(new Vector3(0f, 180f, 0f))) as GameObject;
 		PrepareEnemy(false);
-		enemyTrigger = (Instantiate(Resources.Load("Missions/MissionCollider", typeof(GameObject))) as GameObject);
+		enemyTrigger = Instantiate(Resources.Load("Missions/MissionCollider", typeof(GameObject))) as GameObject;
 		enemyTrigger.transform.parent = enemy.transform;
 		enemyTrigger.transform.localPosition = new Vector3(0f, 1f, 0f);
 		enemyTrigger.GetComponent<MissionTrigger>().OnTriggerEntered += OnVomitDone;
@@ -74,13 +73,13 @@ public class MissionBringForRevenge : Mission
 	{
 		if (obj.name.EndsWith("VomitTrigger"))
 		{
-			UnityEngine.Object.Destroy(enemyTrigger);
+			Destroy(enemyTrigger);
 			PrepareEnemy(true);
-			targetAreaTrigger = (Instantiate(Resources.Load("Missions/MissionCollider", typeof(GameObject))) as GameObject);
+			targetAreaTrigger = Instantiate(Resources.Load("Missions/MissionCollider", typeof(GameObject))) as GameObject;
 			targetAreaTrigger.transform.position = character.transform.position;
-			MissionTrigger component = targetAreaTrigger.GetComponent<MissionTrigger>();
-			component.SetRadius(5f);
-			component.OnTriggerEntered += OnPlayerReturned;
+			MissionTrigger trigger = targetAreaTrigger.GetComponent<MissionTrigger>();
+			trigger.SetRadius(5f);
+			trigger.OnTriggerEntered += OnPlayerReturned;
 			missionCompass.SetTarget(character.transform);
 		}
 	}
@@ -95,7 +94,7 @@ public class MissionBringForRevenge : Mission
 		enemy.GetComponent<CapsuleCollider>().enabled = value;
 		if (!value)
 		{
-			UnityEngine.Object.Destroy(enemy.rigidbody);
+			Destroy(enemy.rigidbody);
 		}
 		else
 		{
@@ -114,16 +113,16 @@ public class MissionBringForRevenge : Mission
 	}
 	private void PlayOutro()
 	{
-		UnityEngine.Object.Destroy(pickVomit);
-		UnityEngine.Object.Destroy(targetAreaTrigger);
-		UnityEngine.Object.Destroy(enemy);
+		Destroy(pickVomit);
+		Destroy(targetAreaTrigger);
+		Destroy(enemy);
 		SetHate(0f);
 		PlacePlayer(new Vector3(131f, 0f, -10f), Quaternion.Euler(0f, 26f, 0f));
 		character.transform.rotation = Quaternion.Euler(new Vector3(0f, -90f, 0f));
 		character.AddComponent<DoneEnemyShooting>();
 		enemy.transform.position = new Vector3(133f, -0.3f, -8f);
 		enemy.transform.rotation = Quaternion.Euler(new Vector3(0f, 90f, 0f));
-		enemy = (Instantiate(Resources.Load("Missions/MissionBringForRevenge/NPC-Male-1-M", typeof(GameObject)), new Vector3(133f, -0.3f, -8f), Quaternion.Euler(new Vector3(0f, 90f, 0f))) as GameObject);
+		enemy = Instantiate(Resources.Load("Missions/MissionBringForRevenge/NPC-Male-1-M", typeof(GameObject)), new Vector3(133f, -0.3f, -8f), Quaternion.Euler(new Vector3(0f, 90f, 0f))) as GameObject;
 		PrepareEnemy(false);
 		float seconds = 16.5f;
 		HideHud(seconds, true);
@@ -142,10 +141,10 @@ public class MissionBringForRevenge : Mission
 		}, 14.5f));
 		StartCoroutine(Actions.AnimateOnce(character.GetComponent<Animator>(), DoneHashIDs.Instance().canAttackBool, 14f));
 		StartCoroutine(Actions.SetBool(enemy.GetComponent<Animator>(), DoneHashIDs.Instance().deadBool, true, 14.5f));
-		UnityEngine.Object.Destroy(enemy, 25f);
-		UnityEngine.Object.Destroy(character, 25f);
-		UnityEngine.Object.Destroy(camAnch1, 25f);
-		UnityEngine.Object.Destroy(camAnch2, 25f);
+		Destroy(enemy, 25f);
+		Destroy(character, 25f);
+		Destroy(camAnch1, 25f);
+		Destroy(camAnch2, 25f);
 		StartCoroutine(Actions.DelayCall(MissionPassed, 18f));
 	}
 	protected override void MissionPassed()
@@ -157,13 +156,13 @@ public class MissionBringForRevenge : Mission
 	protected override void MissionFailed()
 	{
 		Unsubscribe();
-		UnityEngine.Object.Destroy(enemy);
-		UnityEngine.Object.Destroy(character);
-		UnityEngine.Object.Destroy(camAnch1);
-		UnityEngine.Object.Destroy(camAnch2);
-		UnityEngine.Object.Destroy(pickVomit);
-		UnityEngine.Object.Destroy(enemyTrigger);
-		UnityEngine.Object.Destroy(targetAreaTrigger);
+		Destroy(enemy);
+		Destroy(character);
+		Destroy(camAnch1);
+		Destroy(camAnch2);
+		Destroy(pickVomit);
+		Destroy(enemyTrigger);
+		Destroy(targetAreaTrigger);
 		base.MissionFailed();
 	}
 	private void Unsubscribe()

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 public class MissionCars : Mission
@@ -27,11 +26,11 @@ public class MissionCars : Mission
 		cameraForMissions = camera_.GetComponent<CameraForMissions>();
 		character = Instantiate(Resources.Load("Missions/MissionBringForRevenge/NPC-Police-3-M", typeof(GameObject)), new Vector3(98f, -0.3f, -2f), Quaternion.Euler(new Vector3(0f, -90f, 0f))) as GameObject;
 		character.AddComponent<MissionGiver>().canGiveMission = true;
-		compassAnchor = (Instantiate(Resources.Load("Missions/MissionCars/CompassAnchor", typeof(GameObject))) as GameObject);
-		camAnch1 = (Instantiate(Resources.Load("Missions/MissionCars/CameraAnchor-1", typeof(GameObject))) as GameObject);
-		camAnch2 = (Instantiate(Resources.Load("Missions/MissionCars/CameraAnchor-2", typeof(GameObject))) as GameObject);
-		camAnch3 = (Instantiate(Resources.Load("Missions/MissionCars/CameraAnchor-3", typeof(GameObject))) as GameObject);
-		camAnch4 = (Instantiate(Resources.Load("Missions/MissionCars/CameraAnchor-4", typeof(GameObject))) as GameObject);
+		compassAnchor = Instantiate(Resources.Load("Missions/MissionCars/CompassAnchor", typeof(GameObject))) as GameObject;
+		camAnch1 = Instantiate(Resources.Load("Missions/MissionCars/CameraAnchor-1", typeof(GameObject))) as GameObject;
+		camAnch2 = Instantiate(Resources.Load("Missions/MissionCars/CameraAnchor-2", typeof(GameObject))) as GameObject;
+		camAnch3 = Instantiate(Resources.Load("Missions/MissionCars/CameraAnchor-3", typeof(GameObject))) as GameObject;
+		camAnch4 = Instantiate(Resources.Load("Missions/MissionCars/CameraAnchor-4", typeof(GameObject))) as GameObject;
 		missionDialogs = GameObject.Find("missionDialogLabel").GetComponent<MissionDialogs>();
 		missionCompass = GameObject.Find("compassArrow").GetComponent<MissionCompass>();
 		missionCompass.SetPlayer(player.transform);
@@ -45,9 +44,9 @@ public class MissionCars : Mission
 	{
 		base.OnMissionStarted();
 		player = GameObject.FindGameObjectWithTag("Player");
-		float num = 11f;
-		HideHud(num, true);
-		cameraMovement.DelayCameraFollow(num);
+		float duration = 11f;
+		HideHud(duration, true);
+		cameraMovement.DelayCameraFollow(duration);
 		character.GetComponent<MissionGiver>().canGiveMission = false;
 		SetHate(0f);
 		ShowMissionTitle(I18n.GetString("ui.mission_cars_title"));
@@ -62,19 +61,18 @@ public class MissionCars : Mission
 		cameraForMissions.MoveCamera(camAnch1.transform, camAnch2.transform, 0.5f, 10.5f);
 		missionDialogs.ShowText(character, I18n.GetString("ui.mission_cars_1"), 2f, 4f);
 		missionDialogs.ShowText(character, I18n.GetString("ui.mission_cars_2"), 6.1f, 4f);
-		UnityEngine.Object.Destroy(character, 15f);
+		Destroy(character, 15f);
 	}
 	private void Instantiations()
 	{
 		cars = new GameObject[4];
-		cars[0] = (Instantiate(Resources.Load("Missions/MissionCars/PROP-Car-3", typeof(GameObject)), new Vector3(92f, -0.3f, -0.5f), Quaternion.Euler(new Vector3(0f, 177f, 0f))) as GameObject);
-		cars[1] = (Instantiate(Resources.Load("Missions/MissionCars/PROP-Car-8", typeof(GameObject)), new Vector3(90f, -0.3f, -8f), Quaternion.Euler(new Vector3(0f, -131f, 0f))) as GameObject);
-		cars[2] = (Instantiate(Resources.Load("Missions/MissionCars/PROP-Car-6", typeof(GameObject)), new Vector3(89f, -0.3f, 4f), Quaternion.Euler(new Vector3(0f, -140f, 0f))) as GameObject);
-		cars[3] = (Instantiate(Resources.Load("Missions/MissionCars/PROP-Car-12", typeof(GameObject)), new Vector3(87f, -0.3f, -4f), Quaternion.Euler(new Vector3(0f, -140f, 0f))) as GameObject);
-		GameObject[] array = cars;
-		foreach (GameObject gameObject in array)
+		cars[0] = Instantiate(Resources.Load("Missions/MissionCars/PROP-Car-3", typeof(GameObject)), new Vector3(92f, -0.3f, -0.5f), Quaternion.Euler(new Vector3(0f, 177f, 0f))) as GameObject;
+		cars[1] = Instantiate(Resources.Load("Missions/MissionCars/PROP-Car-8", typeof(GameObject)), new Vector3(90f, -0.3f, -8f), Quaternion.Euler(new Vector3(0f, -131f, 0f))) as GameObject;
+		cars[2] = Instantiate(Resources.Load("Missions/MissionCars/PROP-Car-6", typeof(GameObject)), new Vector3(89f, -0.3f, 4f), Quaternion.Euler(new Vector3(0f, -140f, 0f))) as GameObject;
+		cars[3] = Instantiate(Resources.Load("Missions/MissionCars/PROP-Car-12", typeof(GameObject)), new Vector3(87f, -0.3f, -4f), Quaternion.Euler(new Vector3(0f, -140f, 0f))) as GameObject;
+		foreach (GameObject car in cars)
 		{
-			gameObject.GetComponent<EnemyHealth>().OnEnemyDead += OnCarDestroyed;
+			car.GetComponent<EnemyHealth>().OnEnemyDead += OnCarDestroyed;
 		}
 		missionCompass.SetTarget(compassAnchor.transform);
 	}
@@ -99,14 +97,13 @@ public class MissionCars : Mission
 	}
 	private void PrepareEnemies(bool value)
 	{
-		GameObject[] array = enemies;
-		foreach (GameObject gameObject in array)
+		foreach (GameObject enemy in enemies)
 		{
-			gameObject.GetComponent<DoneEnemyAI>().enabled = value;
-			gameObject.GetComponent<DoneEnemyShooting>().enabled = value;
-			gameObject.GetComponent<DoneEnemyAnimation>().enabled = value;
-			gameObject.GetComponentInChildren<DoneEnemySight>().enabled = value;
-			gameObject.GetComponentInChildren<SphereCollider>().enabled = value;
+			enemy.GetComponent<DoneEnemyAI>().enabled = value;
+			enemy.GetComponent<DoneEnemyShooting>().enabled = value;
+			enemy.GetComponent<DoneEnemyAnimation>().enabled = value;
+			enemy.GetComponentInChildren<DoneEnemySight>().enabled = value;
+			enemy.GetComponentInChildren<SphereCollider>().enabled = value;
 		}
 	}
 	private void PlayIntro2()
@@ -114,26 +111,25 @@ public class MissionCars : Mission
 		SetHate(0f);
 		PlacePlayer(new Vector3(94f, 0f, 7f), Quaternion.Euler(0f, -140f, 0f));
 		Instantiations2();
-		float num = 9f;
-		HideHud(num, true);
-		cameraMovement.DelayCameraFollow(num);
-		cameraForMissions.MoveCamera(camAnch3.transform, camAnch4.transform, 0.5f, num);
+		float duration = 9f;
+		HideHud(duration, true);
+		cameraMovement.DelayCameraFollow(duration);
+		cameraForMissions.MoveCamera(camAnch3.transform, camAnch4.transform, 0.5f, duration);
 		missionDialogs.ShowText(enemies[0], I18n.GetString("ui.mission_cars_3"), 1f, 4f);
 		missionDialogs.ShowText(enemies[3], I18n.GetString("ui.mission_cars_4"), 5.1f, 4f);
-		StartCoroutine(Actions.DelayCall(PrepareEnemies, true, num));
-		StartCoroutine(Actions.DelayCall(SetHate, 20f, num));
+		StartCoroutine(Actions.DelayCall(PrepareEnemies, true, duration));
+		StartCoroutine(Actions.DelayCall(SetHate, 20f, duration));
 	}
 	private void Instantiations2()
 	{
 		enemies = new GameObject[4];
-		enemies[0] = (Instantiate(Resources.Load("Missions/MissionCars/NPC-Male-1-M", typeof(GameObject)), new Vector3(90f, -0.3f, 5f), Quaternion.Euler(new Vector3(0f, 80f, 0f))) as GameObject);
-		enemies[1] = (Instantiate(Resources.Load("Missions/MissionCars/NPC-Male-5-M", typeof(GameObject)), new Vector3(96f, -0.3f, 5f), Quaternion.Euler(new Vector3(0f, -23f, 0f))) as GameObject);
-		enemies[2] = (Instantiate(Resources.Load("Missions/MissionCars/NPC-Male-1-M", typeof(GameObject)), new Vector3(90f, -0.3f, 6f), Quaternion.Euler(new Vector3(0f, 114f, 0f))) as GameObject);
-		enemies[3] = (Instantiate(Resources.Load("Missions/MissionCars/NPC-Male-5-M", typeof(GameObject)), new Vector3(90f, -0.3f, 8f), Quaternion.Euler(new Vector3(0f, 94f, 0f))) as GameObject);
-		GameObject[] array = enemies;
-		foreach (GameObject gameObject in array)
+		enemies[0] = Instantiate(Resources.Load("Missions/MissionCars/NPC-Male-1-M", typeof(GameObject)), new Vector3(90f, -0.3f, 5f), Quaternion.Euler(new Vector3(0f, 80f, 0f))) as GameObject;
+		enemies[1] = Instantiate(Resources.Load("Missions/MissionCars/NPC-Male-5-M", typeof(GameObject)), new Vector3(96f, -0.3f, 5f), Quaternion.Euler(new Vector3(0f, -23f, 0f))) as GameObject;
+		enemies[2] = Instantiate(Resources.Load("Missions/MissionCars/NPC-Male-1-M", typeof(GameObject)), new Vector3(90f, -0.3f, 6f), Quaternion.Euler(new Vector3(0f, 114f, 0f))) as GameObject;
+		enemies[3] = Instantiate(Resources.Load("Missions/MissionCars/NPC-Male-5-M", typeof(GameObject)), new Vector3(90f, -0.3f, 8f), Quaternion.Euler(new Vector3(0f, 94f, 0f))) as GameObject;
+		foreach (GameObject enemy in enemies)
 		{
-			gameObject.GetComponent<EnemyHealth>().OnEnemyDead += OnEnemyDead;
+			enemy.GetComponent<EnemyHealth>().OnEnemyDead += OnEnemyDead;
 		}
 		PrepareEnemies(false);
 	}
@@ -143,26 +139,24 @@ public class MissionCars : Mission
 		Unsubscribe();
 		if (enemies != null)
 		{
-			GameObject[] array = enemies;
-			foreach (GameObject gameObject in array)
+			foreach (GameObject enemy in enemies)
 			{
-				UnityEngine.Object.Destroy(gameObject);
+				Destroy(enemy);
 			}
 		}
 		if (cars != null)
 		{
-			GameObject[] array2 = cars;
-			foreach (GameObject gameObject2 in array2)
+			foreach (GameObject car in cars)
 			{
-				UnityEngine.Object.Destroy(gameObject2);
+				Destroy(car);
 			}
 		}
-		UnityEngine.Object.Destroy(character);
-		UnityEngine.Object.Destroy(camAnch1);
-		UnityEngine.Object.Destroy(camAnch2);
-		UnityEngine.Object.Destroy(camAnch3);
-		UnityEngine.Object.Destroy(camAnch4);
-		UnityEngine.Object.Destroy(compassAnchor);
+		Destroy(character);
+		Destroy(camAnch1);
+		Destroy(camAnch2);
+		Destroy(camAnch3);
+		Destroy(camAnch4);
+		Destroy(compassAnchor);
 		base.MissionFailed();
 	}
 	protected override void MissionPassed()
@@ -170,44 +164,40 @@ public class MissionCars : Mission
 		LockNPCSpawn(false);
 		SetHate(0f);
 		Unsubscribe();
-		float num = 5f;
-		GameObject[] array = enemies;
-		foreach (GameObject source in array)
+		float destroyDelay = 5f;
+		foreach (GameObject enemy in enemies)
 		{
-			UnityEngine.Object.Destroy(source, num);
+			Destroy(enemy, destroyDelay);
 		}
-		GameObject[] array2 = cars;
-		foreach (GameObject source2 in array2)
+		foreach (GameObject car in cars)
 		{
-			UnityEngine.Object.Destroy(source2, num);
+			Destroy(car, destroyDelay);
 		}
-		UnityEngine.Object.Destroy(character, num);
-		UnityEngine.Object.Destroy(camAnch1, num);
-		UnityEngine.Object.Destroy(camAnch2, num);
-		UnityEngine.Object.Destroy(camAnch3, num);
-		UnityEngine.Object.Destroy(camAnch4, num);
-		UnityEngine.Object.Destroy(compassAnchor, num);
+		Destroy(character, destroyDelay);
+		Destroy(camAnch1, destroyDelay);
+		Destroy(camAnch2, destroyDelay);
+		Destroy(camAnch3, destroyDelay);
+		Destroy(camAnch4, destroyDelay);
+		Destroy(compassAnchor, destroyDelay);
 		MissionReward(75);
 		base.MissionPassed();
 	}
 	private void Unsubscribe()
 	{
-		GameObject[] array = cars;
-		foreach (GameObject gameObject in array)
+		foreach (GameObject car in cars)
 		{
-			if (gameObject != null)
+			if (car != null)
 			{
-				gameObject.GetComponent<EnemyHealth>().OnEnemyDead -= OnCarDestroyed;
+				car.GetComponent<EnemyHealth>().OnEnemyDead -= OnCarDestroyed;
 			}
 		}
 		if (enemies != null)
 		{
-			GameObject[] array2 = enemies;
-			foreach (GameObject gameObject2 in array2)
+			foreach (GameObject enemy in enemies)
 			{
-				if (gameObject2 != null)
+				if (enemy != null)
 				{
-					gameObject2.GetComponent<EnemyHealth>().OnEnemyDead -= OnEnemyDead;
+					enemy.GetComponent<EnemyHealth>().OnEnemyDead -= OnEnemyDead;
 				}
 			}
 		}

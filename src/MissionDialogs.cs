@@ -21,8 +21,8 @@ public class MissionDialogs : MonoBehaviour {
 	private void UpdatePosition(){
 
         Vector3 pos = Camera.main.WorldToScreenPoint(objToFollow.transform.position + Vector3.up*2.5f) - new Vector3(Screen.width * 0.5f, Screen.height*0.5f,0.0f);
-		pos.x *= minHeight / (float)Screen.height;
-		pos.y *= minHeight / (float)Screen.height;
+		pos.x *= minHeight / Screen.height;
+		pos.y *= minHeight / Screen.height;
 		label.transform.localPosition = pos;
 	}
 

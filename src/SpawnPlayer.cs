@@ -38,7 +38,7 @@ public class SpawnPlayer : MonoBehaviour
 		{
 			if (go && go.transform.parent == null)
 			{
-				go.gameObject.BroadcastMessage ("PlayerSpawned", SendMessageOptions.DontRequireReceiver);
+				go.BroadcastMessage ("PlayerSpawned", SendMessageOptions.DontRequireReceiver);
 			}
 		}
 	}
