@@ -14,7 +14,7 @@ using System.Collections.Generic;
 [Serializable]
 public class AccountStorableData
 {
-	public int missionStep = 1;
+	public int missionStep = Account.DEFAULT_MISSION_STEP;
 
 	public int coins = 0;
 	public int playerIndex = 0;

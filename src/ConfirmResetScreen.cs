@@ -25,7 +25,7 @@ public class ConfirmResetScreen : MonoBehaviour {
 		FlurryController.Instance().LogResetMission(mission != null ? mission.GetType().Name : 
 			"Mission id" + Account.MissionStep, Account.Coins);
 		
-		Account.MissionStep = 1;
+		Account.MissionStep = Account.DEFAULT_MISSION_STEP;
 		Account.Save();
 		Application.LoadLevel(0);
 	}

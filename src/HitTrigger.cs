@@ -69,11 +69,11 @@ public class HitTrigger : MonoBehaviour
 			StartCoroutine(Actions.AnimateOnce(anim, hash.attack));
 			// Example: damageForce 10, DamageUpgrade 0.5, speed 2 and quad damage active give (10
 			// + 5) × 2 × 4 = 120.
-			var damage = (damageForce + damageForce * Account.DamageUpgrade) * characterController.currentSpeed * (DamageTime > 0 ? 4 : 1);
+			var damage = (damageForce + damageForce * Account.DamageUpgrade) * characterController.currentSpeed * (DamageTime > 0 ? Account.DAMAGE_MULTIPLIER : 1);
 			other.GetComponent<EnemyHealth>().TakeDamage(damage, DamageTime > 0);
 			// The push vector is not normalized, so it grows with the distance between the two
 			// centres as well as with speed.
-			other.rigidbody.AddForce((other.transform.position - this.transform.position) * pushForce * characterController.currentSpeed * (DamageTime > 0 ? 4 : 1));
+			other.rigidbody.AddForce((other.transform.position - this.transform.position) * pushForce * characterController.currentSpeed * (DamageTime > 0 ? Account.DAMAGE_MULTIPLIER : 1));
 			if (OnDamageDone != null)
 			{
 				OnDamageDone(damage);

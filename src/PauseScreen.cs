@@ -133,9 +133,9 @@ public class PauseScreen : MonoBehaviour {
 
     private void CheckLoginAward()
     {
-        bool rewardAvailable = DateTime.Compare(Account.LastLoginDate, DateTime.Now.AddHours(-18)) < 0;
+        bool rewardAvailable = DateTime.Compare(Account.LastLoginDate, DateTime.Now.AddHours(-Account.LoginRewardDelayHours)) < 0;
         if (rewardAvailable) {
-            Account.Coins += 1000;
+            Account.Coins += Account.LoginAward;
 			Account.LastLoginDate = DateTime.Now;
 			Account.Save();
 			this.loginRewardLabel.GetComponent<TweenColor>().PlayForward();
@@ -146,7 +146,7 @@ public class PauseScreen : MonoBehaviour {
         }
 		
 		// Notification for 23h50m from now
-		NotificationController.Notificate("Goat Insanity", I18n.GetString("ui.notification.dailylogin"), 23L * 3600 * 1000 + 50 * 60 * 1000);
+		NotificationController.Notificate("Goat Insanity", I18n.GetString("ui.notification.dailylogin"), Account.notificationDelay);
      }
 	
 	/**

@@ -104,28 +104,28 @@ public class ShopScreen : MonoBehaviour {
 			switch (index)
 			{
 				case 0:
-					SetButtonText(button, (Account.JetTimeUpgradeStep < 4) ? ((Account.pricesForUpgrades[Account.JetTimeUpgradeStep] > Account.Coins ? "[ff0000]" : string.Empty) + Account.pricesForUpgrades[Account.JetTimeUpgradeStep]) : I18n.GetString("ui.shop.maxupgrade"));
-					button.transform.FindChild("icon").GetComponent<UITexture>().enabled = (Account.JetTimeUpgradeStep < 4);
+					SetButtonText(button, (Account.JetTimeUpgradeStep < Account.MAX_UPGRADE_STEP) ? ((Account.pricesForUpgrades[Account.JetTimeUpgradeStep] > Account.Coins ? "[ff0000]" : string.Empty) + Account.pricesForUpgrades[Account.JetTimeUpgradeStep]) : I18n.GetString("ui.shop.maxupgrade"));
+					button.transform.FindChild("icon").GetComponent<UITexture>().enabled = (Account.JetTimeUpgradeStep < Account.MAX_UPGRADE_STEP);
 				break;
 					
 				case 1:
-					SetButtonText(button, (Account.QuadDamageTimeUpgradeStep < 4) ? ((Account.pricesForUpgrades[Account.QuadDamageTimeUpgradeStep] > Account.Coins ? "[ff0000]" : string.Empty) + Account.pricesForUpgrades[Account.QuadDamageTimeUpgradeStep]) : I18n.GetString("ui.shop.maxupgrade"));
-					button.transform.FindChild("icon").GetComponent<UITexture>().enabled = (Account.QuadDamageTimeUpgradeStep < 4);
+					SetButtonText(button, (Account.QuadDamageTimeUpgradeStep < Account.MAX_UPGRADE_STEP) ? ((Account.pricesForUpgrades[Account.QuadDamageTimeUpgradeStep] > Account.Coins ? "[ff0000]" : string.Empty) + Account.pricesForUpgrades[Account.QuadDamageTimeUpgradeStep]) : I18n.GetString("ui.shop.maxupgrade"));
+					button.transform.FindChild("icon").GetComponent<UITexture>().enabled = (Account.QuadDamageTimeUpgradeStep < Account.MAX_UPGRADE_STEP);
 				break;
 					
 				case 2:
-					SetButtonText(button, (Account.VomitShotsUpgradeStep < 4) ? ((Account.pricesForUpgrades[Account.VomitShotsUpgradeStep] > Account.Coins ? "[ff0000]" : string.Empty) + Account.pricesForUpgrades[Account.VomitShotsUpgradeStep]) : I18n.GetString("ui.shop.maxupgrade"));
-					button.transform.FindChild("icon").GetComponent<UITexture>().enabled = (Account.VomitShotsUpgradeStep < 4);
+					SetButtonText(button, (Account.VomitShotsUpgradeStep < Account.MAX_UPGRADE_STEP) ? ((Account.pricesForUpgrades[Account.VomitShotsUpgradeStep] > Account.Coins ? "[ff0000]" : string.Empty) + Account.pricesForUpgrades[Account.VomitShotsUpgradeStep]) : I18n.GetString("ui.shop.maxupgrade"));
+					button.transform.FindChild("icon").GetComponent<UITexture>().enabled = (Account.VomitShotsUpgradeStep < Account.MAX_UPGRADE_STEP);
 				break;
 					
 				case 3:
-					SetButtonText(button, (Account.HPUpgradeStep < 4) ? ((Account.pricesForUpgrades[Account.HPUpgradeStep] > Account.Coins ? "[ff0000]" : string.Empty) + Account.pricesForUpgrades[Account.HPUpgradeStep]) : I18n.GetString("ui.shop.maxupgrade"));
-					button.transform.FindChild("icon").GetComponent<UITexture>().enabled = (Account.HPUpgradeStep < 4);
+					SetButtonText(button, (Account.HPUpgradeStep < Account.MAX_UPGRADE_STEP) ? ((Account.pricesForUpgrades[Account.HPUpgradeStep] > Account.Coins ? "[ff0000]" : string.Empty) + Account.pricesForUpgrades[Account.HPUpgradeStep]) : I18n.GetString("ui.shop.maxupgrade"));
+					button.transform.FindChild("icon").GetComponent<UITexture>().enabled = (Account.HPUpgradeStep < Account.MAX_UPGRADE_STEP);
 				break;
 					
 				case 4:
-					SetButtonText(button, (Account.DamageUpgradeStep < 4) ? ((Account.pricesForUpgrades[Account.DamageUpgradeStep] > Account.Coins ? "[ff0000]" : string.Empty) + Account.pricesForUpgrades[Account.DamageUpgradeStep]) : I18n.GetString("ui.shop.maxupgrade"));
-					button.transform.FindChild("icon").GetComponent<UITexture>().enabled = (Account.DamageUpgradeStep < 4);
+					SetButtonText(button, (Account.DamageUpgradeStep < Account.MAX_UPGRADE_STEP) ? ((Account.pricesForUpgrades[Account.DamageUpgradeStep] > Account.Coins ? "[ff0000]" : string.Empty) + Account.pricesForUpgrades[Account.DamageUpgradeStep]) : I18n.GetString("ui.shop.maxupgrade"));
+					button.transform.FindChild("icon").GetComponent<UITexture>().enabled = (Account.DamageUpgradeStep < Account.MAX_UPGRADE_STEP);
 				break;
 				
 				default:
@@ -139,23 +139,23 @@ public class ShopScreen : MonoBehaviour {
 			switch (index)
 			{
 			case 0:
-				progBar.value = Account.JetTimeUpgradeStep / 4f;
+				progBar.value = Account.JetTimeUpgradeStep / (float)Account.MAX_UPGRADE_STEP;
 				break;
 				
 			case 1:
-				progBar.value = Account.QuadDamageTimeUpgradeStep / 4f;
+				progBar.value = Account.QuadDamageTimeUpgradeStep / (float)Account.MAX_UPGRADE_STEP;
 				break;
 				
 			case 2:
-				progBar.value = Account.VomitShotsUpgradeStep / 4f;
+				progBar.value = Account.VomitShotsUpgradeStep / (float)Account.MAX_UPGRADE_STEP;
 				break;
 				
 			case 3:
-				progBar.value = Account.HPUpgradeStep / 4f;
+				progBar.value = Account.HPUpgradeStep / (float)Account.MAX_UPGRADE_STEP;
 				break;
 				
 			case 4:
-				progBar.value = Account.DamageUpgradeStep / 4f;
+				progBar.value = Account.DamageUpgradeStep / (float)Account.MAX_UPGRADE_STEP;
 				break;
 			default:
 				break;
@@ -240,7 +240,7 @@ public class ShopScreen : MonoBehaviour {
 		switch (index)
 		{
 			case 0:
-				if (Account.JetTimeUpgradeStep < 4)
+				if (Account.JetTimeUpgradeStep < Account.MAX_UPGRADE_STEP)
 				{
 					price = Account.pricesForUpgrades[Account.JetTimeUpgradeStep];
 					if (price <= Account.Coins)
@@ -258,7 +258,7 @@ public class ShopScreen : MonoBehaviour {
 			break;
 			
 			case 1:
-				if (Account.QuadDamageTimeUpgradeStep < 4)
+				if (Account.QuadDamageTimeUpgradeStep < Account.MAX_UPGRADE_STEP)
 				{
 					price = Account.pricesForUpgrades[Account.QuadDamageTimeUpgradeStep];
 					if (price <= Account.Coins)
@@ -276,7 +276,7 @@ public class ShopScreen : MonoBehaviour {
 			break;
 			
 			case 2:
-				if (Account.VomitShotsUpgradeStep < 4)
+				if (Account.VomitShotsUpgradeStep < Account.MAX_UPGRADE_STEP)
 				{
 					price = Account.pricesForUpgrades[Account.VomitShotsUpgradeStep];
 					if (price <= Account.Coins)
@@ -294,7 +294,7 @@ public class ShopScreen : MonoBehaviour {
 			break;
 			
 			case 3:
-				if (Account.HPUpgradeStep < 4)
+				if (Account.HPUpgradeStep < Account.MAX_UPGRADE_STEP)
 				{
 					price = Account.pricesForUpgrades[Account.HPUpgradeStep];
 					if (price <= Account.Coins)
@@ -312,7 +312,7 @@ public class ShopScreen : MonoBehaviour {
 			break;
 			
 			case 4:
-				if (Account.DamageUpgradeStep < 4)
+				if (Account.DamageUpgradeStep < Account.MAX_UPGRADE_STEP)
 				{
 					price = Account.pricesForUpgrades[Account.DamageUpgradeStep];
 					if (price <= Account.Coins)
