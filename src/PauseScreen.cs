@@ -58,7 +58,7 @@ public class PauseScreen : MonoBehaviour {
 	
         this.soundController.PlayButtonClick();
 
-		FlurryController.Instance().LogShopOpened("Animals");
+		FlurryController.Instance().LogShopOpened(ShopScreen.TABNAME_ANIMALS);
 	}
 	
 	public void OnTwitterButton()
